@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ReplayParticlesOnEnable : MonoBehaviour
+{
+
+    private void OnEnable()
+    {
+        GetComponent<ParticleSystem>().Play();
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class rocket : MonoBehaviour {
+	public float speed=100;
+	public float waitTime = 5;
+	public GameObject[] explosions;
+	void Start () {
+		// Removed after waitTime seconds if nothing is hit.
+		Destroy(this.gameObject, waitTime);
+	}
+	
+
+	void Update () {
+	// Adds thrust along local forward every frame.
+	GetComponent<Rigidbody>().AddRelativeForce(0,0,speed);
+	}
+	void OnCollisionEnter () {
+		Instantiate(explosions[Random.Range(0, explosions.Length)],transform.position,Quaternion.identity);
+		Destroy(this.gameObject);
+	}
+
+
+}
