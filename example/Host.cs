@@ -166,9 +166,10 @@ public class Host
         object arg = null;
         if (w.Length > 3)
         {
-            if (int.TryParse(w[3], out var i)) arg = i;
-            else if (float.TryParse(w[3], NumberStyles.Float, CultureInfo.InvariantCulture, out var f)) arg = f;
-            else arg = w[3];
+            var word = string.Join(" ", w.Skip(3));
+            if (int.TryParse(word, out var i)) arg = i;
+            else if (float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out var f)) arg = f;
+            else arg = (object) Lookup(word) ?? word;
         }
 
         if (!Engine.Send(target, w[2], arg)) _out.WriteLine(w[2] + " has no receiver on " + w[1]);
@@ -222,7 +223,8 @@ public class Host
             case Image i: return s + " fill " + i.fillAmount.ToString("F2") + " color " + i.color;
             case Slider sl: return s + " value " + sl.value;
             case AudioSource a: return s + (a.isPlaying ? " playing " : " idle ") + (a.clip ? a.clip.name : "") + " volume " + a.volume.ToString("F2");
-            case Animation an: return s + (an.isPlaying ? " playing" : " idle");
+            case Animation an: return an.ToString();
+            case Animator am: return am.ToString();
             case Camera cam: return s + (cam.enabled ? "" : " disabled") + " fov " + cam.fieldOfView.ToString("F1") + " ortho size " + cam.orthographicSize.ToString("F1");
             case Behaviour b: return s + (b.enabled ? "" : " disabled");
             default: return s;

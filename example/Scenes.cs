@@ -6,7 +6,7 @@ using static Build;
 /// <summary>
 /// The game's scenes and resources, built in code: each builder makes what the scene's scripts use.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public const string Opening = "OpeningScene";
 
@@ -28,6 +28,8 @@ public static class Scenes
         SceneManager.Register(Opening, 0, BuildOpening);
         SceneManager.Register("LoadingMenu", -1, BuildLoading);
         SceneManager.Register("LoadingMenuZombies", -1, BuildLoading);
+        SceneManager.Register("MainMenu", -1, BuildMainMenu);
+        SceneManager.Register("MatchOverScene", -1, BuildMatchOver);
     }
 
     static TextMeshProUGUI LoadingText(Transform parent)

@@ -47,16 +47,18 @@ public class MusicPlayer : MonoBehaviour
             if (SceneManager.GetActiveScene().name.Equals("MatchOverScene"))
             {
                 StopCoroutine(PlayMusic());
+                Setup();
+                _currentAudioIndex = 0;
                 if (PlayerPrefs.GetInt("WON_LAST_BATTLE", 0) == 1)
                 {
                     _audioSources[0].clip = winMusicTracks[Random.Range(0, winMusicTracks.Length)];
                 }
                 else
                 {
-                    _audioSources[1].clip = defeatMusicTracks[Random.Range(0, defeatMusicTracks.Length)];
+                    _audioSources[0].clip = defeatMusicTracks[Random.Range(0, defeatMusicTracks.Length)];
                 }
 
-                Setup();
+                _audioSources[0].Play();
             }
             else
             {

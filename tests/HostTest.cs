@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,8 +16,30 @@ public abstract class HostTest : IDisposable
     protected readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".prefs");
     protected Host Game;
 
+    private static readonly FieldInfo[] Statics = typeof(GameManagerScript).Assembly.GetTypes()
+        .Where(t => t.Namespace == null || t.Namespace == "TacticalAI")
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsLiteral).ToArray();
+
+    private static readonly object[] Initial = Statics.Select(f => f.GetValue(null)).ToArray();
+
+    /// Each test is a new run of the game: the scripts' static fields start over, as in a new process.
+    private static void ResetStatics()
+    {
+        for (var i = 0; i < Statics.Length; i++)
+        {
+            var value = Statics[i].GetValue(null);
+            if (Statics[i].IsInitOnly)
+            {
+                if (value is Array a) Array.Clear(a);
+                else value?.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
+            }
+            else Statics[i].SetValue(null, Initial[i] is Array init ? Array.CreateInstance(init.GetType().GetElementType(), init.Length) : Initial[i]);
+        }
+    }
+
     protected Host Start(Action<Host> beforeStart = null, int seed = 1, params (string key, object value)[] prefs)
     {
+        ResetStatics();
         PlayerPrefs.Load(PrefsFile);
         foreach (var (key, value) in prefs)
         {

@@ -22,7 +22,7 @@ public class OpeningTests : HostTest
 
         Assert.Superset(new HashSet<string> {"Chargement", "Chargement."}, seen);
         Game.Wait(1);
-        Assert.Contains("'MainMenu'", Log.ToString());
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     [Fact]

@@ -356,6 +356,8 @@ namespace UnityEngine
         {
             _playing = null;
         }
+
+        public override string ToString() => isPlaying ? "Animation playing " + _playing.name : "Animation idle";
     }
 
     public class RuntimeAnimatorController : Object
@@ -411,6 +413,10 @@ namespace UnityEngine
         public bool GetBool(string n) => _parameters.TryGetValue(n, out var v) && v is bool b && b;
         public float GetFloat(string n) => _parameters.TryGetValue(n, out var v) && v is float f ? f : 0;
         public int GetInteger(string n) => _parameters.TryGetValue(n, out var v) && v is int i ? i : 0;
+
+        public override string ToString() =>
+            "Animator" + (enabled ? "" : " disabled") + (currentState != null ? " state " + currentState : "") +
+            string.Concat(_triggers.Select(t => " trigger " + t)) + string.Concat(_parameters.Select(p => " " + p.Key + "=" + p.Value));
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0)
         {

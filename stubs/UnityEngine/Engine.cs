@@ -136,12 +136,19 @@ namespace UnityEngine
                 Refresh(c);
         }
 
-        private static MethodInfo Find(Type type, string name)
+        private static MethodInfo Find(Type type, string name, object arg = null)
         {
-            if (Methods.TryGetValue((type, name), out var m)) return m;
+            var key = (type, name + "/" + arg?.GetType().Name);
+            if (Methods.TryGetValue(key, out var m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
-                m = t.GetMethods(All).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
-            return Methods[(type, name)] = m;
+            {
+                var candidates = t.GetMethods(All).Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod)
+                    .OrderBy(x => arg == null ? x.GetParameters().Length : x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(arg) ? 0 : 1)
+                    .ToList();
+                m = candidates.FirstOrDefault();
+            }
+
+            return Methods[key] = m;
         }
 
         internal static bool Has(Component c, string name)
@@ -152,7 +159,7 @@ namespace UnityEngine
         /// Calls a message method on one component; an exception is logged as Unity logs it, and play goes on.
         internal static bool Call(Component c, string name, object arg = null)
         {
-            var m = Find(c.GetType(), name);
+            var m = Find(c.GetType(), name, arg);
             if (m == null) return false;
             var ps = m.GetParameters();
             var args = ps.Length == 0 ? null : new[] {Convert(arg, ps[0].ParameterType)};
@@ -174,6 +181,8 @@ namespace UnityEngine
             if (arg == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (type.IsInstanceOfType(arg)) return arg;
             if (type.IsEnum && arg is string s) return Enum.Parse(type, s);
+            if (arg is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
+
             return System.Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 
