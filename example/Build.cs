@@ -83,6 +83,24 @@ public static class Build
         });
     }
 
+    /// Sets a private serialized field, as the inspector does.
+    public static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic |
+                                         System.Reflection.BindingFlags.Public).SetValue(target, value);
+    }
+
+    public static T Prefab<T>(Func<T> make) where T : UnityEngine.Object => Engine.Asset(make);
+
+    public static GameObject Box(string name, Transform parent, Vector3 position, Vector3 size, int layer = 0)
+    {
+        var go = Obj(name, parent, position);
+        go.layer = layer;
+        Add<BoxCollider>(go, b => b.size = size);
+        Add<MeshRenderer>(go, r => r.sharedMaterial = new Material(name));
+        return go;
+    }
+
     /// The path of an object from its root, as GameObject.Find takes it.
     public static string PathOf(GameObject go)
     {

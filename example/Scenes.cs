@@ -23,6 +23,7 @@ public static partial class Scenes
         foreach (var folder in SoundFolders)
             Resources.Register(folder + "/" + folder + "1", Clip(folder + "1", 0.5f));
         Resources.Register("JapaneseFont", new TMP_FontAsset {name = "JapaneseFont"});
+        Prefabs.Register();
 
         SceneManager.Reset();
         SceneManager.Register(Opening, 0, BuildOpening);
@@ -30,6 +31,7 @@ public static partial class Scenes
         SceneManager.Register("LoadingMenuZombies", -1, BuildLoading);
         SceneManager.Register("MainMenu", -1, BuildMainMenu);
         SceneManager.Register("MatchOverScene", -1, BuildMatchOver);
+        RegisterMaps();
     }
 
     static TextMeshProUGUI LoadingText(Transform parent)

@@ -622,6 +622,8 @@ public class GameStateManager : MonoBehaviour
         PlayerPrefs.SetInt("p_ZK", PlayerPrefs.GetInt("p_ZK", 0) + _zombiesKilled);
         PlayerPrefs.SetInt("p_EK", enemyKills);
         PlayerPrefs.SetInt("p_TK", teamKills);
+        PlayerPrefs.SetInt("p_EK_C", enemyKillsCommander);
+        PlayerPrefs.SetInt("p_TK_C", teamKillsCommander);
         // The divisor is at least 1 so a match with no team kills does not divide by zero.
         PlayerPrefs.SetFloat("p_K_D", enemyKills / Math.Max(1f, teamKills));
         PlayerPrefs.SetFloat("p_K_D_C", enemyKillsCommander / Math.Max(1f, teamKillsCommander));

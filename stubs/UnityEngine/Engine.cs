@@ -50,7 +50,7 @@ namespace UnityEngine
             errorCount = 0;
             quitRequested = false;
             Time.Reset();
-            Input.EndFrame();
+            Input.Reset();
         }
 
         /// The host builds a scene's objects between BeginBuild and EndBuild; then they wake.
@@ -64,6 +64,21 @@ namespace UnityEngine
             building = false;
             foreach (var root in Objects.Where(g => g.transform.parent == null && !g.persistent).ToList())
                 RefreshTree(root);
+        }
+
+        /// Builds a prefab or asset: nothing wakes while it is made, and it stays out of the scene.
+        public static T Asset<T>(Func<T> make) where T : Object
+        {
+            var was = building;
+            building = true;
+            try
+            {
+                return MakeAsset(make());
+            }
+            finally
+            {
+                building = was;
+            }
         }
 
         /// Takes a built object out of the scene: a prefab or asset that only Instantiate copies.

@@ -443,7 +443,7 @@ namespace UnityEngine
         public static implicit operator LayerMask(int v) => new LayerMask {value = v};
 
         private static readonly string[] Names =
-            {"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Soldier", "Terrain"};
+            {"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Soldier", "Terrain", "Weapons"};
 
         public static int NameToLayer(string layerName) => Array.IndexOf(Names, layerName);
 

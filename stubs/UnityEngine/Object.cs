@@ -272,8 +272,12 @@ namespace UnityEngine
             return (T) AddComponent(typeof(T));
         }
 
+        /// Components the type requires are added first, as Unity does.
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(r.type) == null)
+                    AddComponent(r.type);
             var c = (Component) Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
@@ -392,8 +396,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
+        public readonly Type type;
+
         public RequireComponent(Type type)
         {
+            this.type = type;
         }
     }
 

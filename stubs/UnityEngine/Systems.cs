@@ -102,6 +102,14 @@ namespace UnityEngine
             _scroll = new Vector2(0, dy);
         }
 
+        internal static void Reset()
+        {
+            Held.Clear();
+            Axes.Clear();
+            mousePosition = new Vector3(960, 540, 0);
+            EndFrame();
+        }
+
         internal static void EndFrame()
         {
             Down.Clear();

@@ -1,0 +1,127 @@
+using System.Linq;
+using TacticalAI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.SceneManagement;
+using static Build;
+
+public static partial class Scenes
+{
+    static readonly int Weapons = LayerMask.NameToLayer("Weapons");
+    static readonly Vector3[] SpawnAreas = {new Vector3(-60, 0, -60), new Vector3(60, 0, 60), new Vector3(60, 0, -60), new Vector3(-60, 0, 60)};
+
+    static void RegisterMaps()
+    {
+        for (var i = 1; i <= HelperFunctions.mapCount; i++) SceneManager.Register("Map" + i, i, BuildMap);
+        SceneManager.Register("Tutorial", HelperFunctions.mapCount + 1, BuildMap);
+    }
+
+    /// A battle map: ground, spawn areas, the Tactical AI controller and the game manager with its HUD.
+    static void BuildMap()
+    {
+        Box("Ground", null, new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), LayerMask.NameToLayer("Terrain"));
+        foreach (var (area, i) in SpawnAreas.Take(3).Select((a, i) => (a, i)))
+        {
+            var spawn = Obj("SpawnArea" + i, null, area);
+            spawn.tag = "SpawnArea";
+            for (var p = 0; p < 6; p++) Obj("SpawnPoint" + p, spawn.transform, new Vector3(p % 3 * 3 - 3, 0, p / 3 * 3));
+        }
+
+        Add<ControllerScript>(Obj("AI Controller"));
+        GameManager(Obj("GameManager"));
+    }
+
+    static TextMeshProUGUI[] Texts(string name, Transform parent, int count) =>
+        Enumerable.Range(0, count).Select(i => Text(name + i, parent)).ToArray();
+
+    /// GameManagerScript with everything GUIManager shows, and the weapon selection.
+    static GameObject GameManager(GameObject gm)
+    {
+        var t = gm.transform;
+        Audio(gm);
+        Add<PostProcessVolume>(Obj("DepthOfField", t), v => v.profile.settings.Add(new DepthOfField()));
+        var gui = Add<GUIManager>(gm);
+        gui.gameStartTransition = Obj("GameStartTransition", t, false);
+        gui.alliedTeamNames = Texts("AlliedTeamName", gui.gameStartTransition.transform, 2);
+        gui.hostileTeamNames = Texts("HostileTeamName", gui.gameStartTransition.transform, 2);
+        gui.circleFullTransition = Obj("CircleTransition", t, false);
+        gui.respawnMessage = Text("RespawnMessage", t, "Press any key to respawn", false).gameObject;
+        gui.gameOverTransition = Obj("GameOverTransition", t, false);
+        gui.gameOverText = Text("GameOverText", gui.gameOverTransition.transform, "Victory!");
+        gui.gameOverStuff = new[] {Obj("DefeatStuff", t, false), Obj("VictoryStuff", t, false)};
+        gui.playerSpawnTransition = Obj("SpawnTransition", t, false);
+
+        var player = Obj("PlayerStates", t);
+        gui.playerStates = player;
+        gui.healthText = Texts("Health", player.transform, 2);
+        gui.clipAmmoText = Texts("ClipAmmo", player.transform, 2);
+        gui.maxAmmoText = Texts("MaxAmmo", player.transform, 2);
+        gui.grenadeText = Texts("Grenades", player.transform, 2);
+        gui.healthColorImage = Image("HealthColor", player.transform);
+        gui.healthColorImage2 = Image("HealthColor2", player.transform);
+        gui.AIM = Obj("AIM", player.transform);
+
+        var states = Obj("GameStates", t);
+        gui.gameStates = states;
+        gui.pointsIndicator = Texts("Points", states.transform, 2);
+        foreach (var p in gui.pointsIndicator) Animation(p.gameObject, ("Pulse", 0.3f));
+        gui.pointsBar = new[] {Image("AlliedBar", states.transform), Image("HostileBar", states.transform)};
+        gui.maps = new[] {Obj("MiniMap", t), Obj("BigMap", t, false)};
+        gui.miniMapCamera = Prefab(() =>
+        {
+            var cam = Obj("MiniMapCamera");
+            Add<Camera>(cam, c =>
+            {
+                c.orthographic = true;
+                c.orthographicSize = 40;
+            });
+            Add<MiniMap>(cam);
+            return cam;
+        });
+        gui.pauseMenu = Obj("PauseMenu", t, false);
+        Add<Animator>(gui.pauseMenu);
+        gui.mats = Prefabs.NationMaterials("Arms");
+        gui.matsWeapon = Prefabs.NationMaterials("Weapon");
+        gui.weaponHolder = Obj("WeaponHolder", null, false);
+        gui.weaponSelection = WeaponSelection(gui.weaponHolder, player);
+        Add<GameManagerScript>(gm);
+        return gm;
+    }
+
+    /// The selection camera looks at one object per weapon, named as SelectWeapon expects, and the respawn button.
+    static GameObject WeaponSelection(GameObject holder, GameObject playerGui)
+    {
+        var selection = Obj("WeaponSelection", null, SpawnAreas[0] + new Vector3(0, 5, -20), false);
+        var cam = Obj("SelectionCamera", selection.transform);
+        cam.tag = "MainCamera";
+        Add<Camera>(cam);
+        Audio(cam);
+        var stuff = Obj("SelectionStuff", selection.transform, false);
+        var idle = Obj("IdlePlayer", selection.transform, new Vector3(4, -1, 6), false);
+        Add<Animator>(idle);
+        Add<RandomIdleAnimation>(idle);
+        var guns = Obj("Guns", selection.transform, new Vector3(0, 0, 10));
+        for (var i = 0; i < Prefabs.Weapons.Length; i++)
+        {
+            var gun = Box(Prefabs.Weapons[i], guns.transform, new Vector3(i % 6 * 1.5f - 3.75f, 1.5f - i / 6 * 1.5f, 0), new Vector3(1.2f, 0.5f, 0.2f), Weapons);
+            var shown = Obj(Prefabs.Weapons[i] + "Display", holder.transform);
+            Add<MeshRenderer>(shown);
+            Animation(shown, ("Spin", 2f));
+            Add<LinkToGameObject>(gun, l => l.linkedObject = shown);
+        }
+
+        Add<WeaponSelectorScript>(cam, w =>
+        {
+            w.layerMask = 1 << Weapons;
+            w.idlePlayer = idle;
+            w.selectionStuff = stuff;
+            w.respawnButton = Box("RespawnButton", stuff.transform, new Vector3(0, -3, 10), new Vector3(3, 1, 0.2f), Weapons);
+            w.weaponSelectionStuff = selection;
+            w.playerGUI = playerGui;
+            w.selectedFadeMaterial = new Material("SelectedFade");
+            w.weaponHolder = holder;
+        });
+        return selection;
+    }
+}
