@@ -106,7 +106,7 @@ public class Host
                 Input.Release(w[1]);
                 break;
             case "axis":
-                Input.SetAxis(w[1], Number(w[2]));
+                Input.SetAxis(string.Join(" ", w.Skip(1).Take(w.Length - 2)), Number(w[w.Length - 1]));
                 break;
             case "mouse":
                 Input.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0);

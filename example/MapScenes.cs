@@ -28,8 +28,28 @@ public static partial class Scenes
             for (var p = 0; p < 6; p++) Obj("SpawnPoint" + p, spawn.transform, new Vector3(p % 3 * 3 - 3, 0, p / 3 * 3));
         }
 
+        Props();
         Add<ControllerScript>(Obj("AI Controller"));
         GameManager(Obj("GameManager"));
+    }
+
+    /// A loose crate, an explosive barrel and the river, near the first spawn area.
+    static void Props()
+    {
+        Add<Rigidbody>(Box("Crate", null, SpawnAreas[0] + new Vector3(0, 0.5f, 8), Vector3.one));
+        var explosion = Prefab(() =>
+        {
+            var e = Obj("Explosion");
+            Add<ParticleSystem>(e);
+            Audio(e, Clip("Explosion", 2)).playOnAwake = true;
+            return e;
+        });
+        Add<TacticalAI.ExplosiveBarrelScript>(Box("Barrel", null, SpawnAreas[0] + new Vector3(6, 0.6f, 8), new Vector3(0.8f, 1.2f, 0.8f)),
+            b => b.explosion = explosion);
+        var river = Box("River", null, new Vector3(0, -0.2f, 0), new Vector3(200, 0.6f, 10), LayerMask.NameToLayer("Water"));
+        river.tag = "Water";
+        river.GetComponent<BoxCollider>().isTrigger = true;
+        Add<WaterScript>(river);
     }
 
     static TextMeshProUGUI[] Texts(string name, Transform parent, int count) =>

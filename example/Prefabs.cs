@@ -92,18 +92,18 @@ public static class Prefabs
     static GameObject Player(Transform[] deadBodies)
     {
         var root = Obj("Player");
-        Obj("Body", root.transform);
-        Add<CharacterController>(root, c =>
+        var body = Obj("Controller", root.transform);
+        Add<CharacterController>(body, c =>
         {
             c.height = 1.8f;
             c.radius = 0.4f;
             c.center = new Vector3(0, 0.9f, 0);
         });
-        Add<playercontroller>(root);
-        Add<pushbodies>(root);
-        var inventory = Add<weaponselector>(root);
-        Add<TargetScript>(root);
-        var rain = Add<ParticleSystem>(Obj("Rain", root.transform, new Vector3(0, 10, 0)), p => p.looping = true);
+        Add<playercontroller>(body);
+        Add<pushbodies>(body);
+        var inventory = Add<weaponselector>(body);
+        Add<TargetScript>(body);
+        var rain = Add<ParticleSystem>(Obj("Rain", body.transform, new Vector3(0, 10, 0)), p => p.looping = true);
         Add<PlayerManagerScript>(root, p =>
         {
             p.deadBodies = deadBodies;
@@ -112,10 +112,10 @@ public static class Prefabs
             p.rain = rain;
         });
 
-        var camObj = Obj("MainCamera", root.transform, new Vector3(0, 1.6f, 0));
+        var camObj = Obj("MainCamera", body.transform, new Vector3(0, 1.6f, 0));
         camObj.tag = "MainCamera";
         Add<Camera>(camObj, c => c.fieldOfView = 65);
-        Add<camerarotate>(camObj, c => c.body = root.transform);
+        Add<camerarotate>(camObj, c => c.body = body.transform);
         var firer = Add<raycastfire>(Obj("RayFirer", camObj.transform));
         var weaponCam = Add<Camera>(Obj("WeaponCamera", camObj.transform), c => c.fieldOfView = 32);
         var grenade = Prefab(() =>
@@ -141,7 +141,7 @@ public static class Prefabs
         });
 
         var holder = Obj("Weapons", camObj.transform, new Vector3(0.2f, -0.2f, 0.4f));
-        inventory.weapons = Weapons.Select(name => Weapon(name, holder.transform, root.transform, camObj.transform, weaponCam, firer, thrower.transform, melee.transform, shell)).ToArray();
+        inventory.weapons = Weapons.Select(name => Weapon(name, holder.transform, body.transform, camObj.transform, weaponCam, firer, thrower.transform, melee.transform, shell)).ToArray();
         return root;
     }
 

@@ -6,16 +6,6 @@ using Xunit;
 
 public class BattleTests : HostTest
 {
-    public static string Gun(string name) => "WeaponSelection/Guns/" + name;
-
-    /// Loads map 1 and spawns the player with the Kar98 and the Colt, as a player clicks them.
-    internal void Spawn(params (string key, object value)[] prefs)
-    {
-        Start(new[] {("AI_COUNT_PER_TEAM", (object) 3)}.Concat(prefs).ToArray());
-        Run("scene 1", "wait 3", "point " + Gun("Kar98"), "frames 1", "click 0", "point " + Gun("Colt"), "frames 1", "click 0",
-            "point WeaponSelection/SelectionStuff/RespawnButton", "frames 1", "click 0", "wait 1.1");
-    }
-
     private static GameStateManager State => GameManagerScript.GetGameStateManager();
     private static int Soldiers(int team) => ControllerScript.currentController.GetCurrentTargetsWithIDs(new[] {team}).Length;
 
@@ -41,7 +31,7 @@ public class BattleTests : HostTest
         var player = State.Playercontroller;
         Assert.InRange(Vector3.Distance(player.transform.position, Obj("SpawnArea0").transform.position), 0, 5);
         Assert.Equal(new[] {1, 4}, Enumerable.Range(0, 18).Where(i => player.GetComponent<weaponselector>().HaveWeapons[i]));
-        Assert.True(Obj("Player(Clone)/MainCamera/Weapons/Kar98").activeSelf);
+        Assert.True(Obj("Player(Clone)/Controller/MainCamera/Weapons/Kar98").activeSelf);
         Run("wait 5");
         Assert.Equal((3, 3), (Soldiers(0), Soldiers(1)));
         Run("send GameManager KillPlayer", "wait 6.5", "press Space", "wait 0.5");

@@ -55,6 +55,16 @@ public abstract class HostTest : IDisposable
 
     protected Host Start(params (string key, object value)[] prefs) => Start(null, 1, prefs);
 
+    protected static string Gun(string name) => "WeaponSelection/Guns/" + name;
+
+    /// Loads map 1 and spawns the player with the Kar98 and the Colt, as a player clicks them.
+    protected void Spawn(params (string key, object value)[] prefs)
+    {
+        Start(new[] {("AI_COUNT_PER_TEAM", (object) 3)}.Concat(prefs).ToArray());
+        Run("scene 1", "wait 3", "point " + Gun("Kar98"), "frames 1", "click 0", "point " + Gun("Colt"), "frames 1", "click 0",
+            "point WeaponSelection/SelectionStuff/RespawnButton", "frames 1", "click 0", "wait 1.1");
+    }
+
     protected void Run(params string[] commands)
     {
         foreach (var c in commands) Game.Execute(c);
