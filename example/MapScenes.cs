@@ -15,6 +15,7 @@ public static partial class Scenes
     {
         for (var i = 1; i <= HelperFunctions.mapCount; i++) SceneManager.Register("Map" + i, i, BuildMap);
         SceneManager.Register("Tutorial", HelperFunctions.mapCount + 1, BuildMap);
+        SceneManager.Register("RandomSkirmish", -1, BuildRandomSkirmish);
     }
 
     /// A battle map: ground, spawn areas, the Tactical AI controller and the game manager with its HUD.
@@ -31,6 +32,38 @@ public static partial class Scenes
         Props();
         Add<ControllerScript>(Obj("AI Controller"));
         GameManager(Obj("GameManager"));
+    }
+
+    /// The random map: SkirmishMapBuilder drops obstacles onto the ground, then starts the battle on it.
+    static void BuildRandomSkirmish()
+    {
+        var map = Obj("Map");
+        Add<UnityEngine.AI.NavMeshSurface>(map);
+        Box("Ground", map.transform, new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), LayerMask.NameToLayer("Terrain"));
+        var builder = Obj("MapBuilder", null, new Vector3(0, 20, 0));
+        foreach (var (group, names) in new[] {("Rocks", new[] {"Rock", "Boulder"}), ("Houses", new[] {"House", "Barn"})})
+        {
+            var g = Obj(group, builder.transform);
+            foreach (var n in names)
+            {
+                var obstacle = Box(n, g.transform, new Vector3(0, 200, 0), n == "Rock" ? Vector3.one * 2 : new Vector3(6, 4, 6));
+                Add<Rigidbody>(obstacle);
+                if (n == "Boulder" || n == "Barn") Add<MeshCollider>(obstacle, c => c.convex = true);
+            }
+        }
+
+        Obj("Fence", builder.transform);
+        Add<ControllerScript>(Obj("AI Controller"));
+        Add<SkirmishMapBuilder>(builder, b =>
+        {
+            b.area = new Vector3(120, 10, 120);
+            b.minObjects = new[] {6, 3};
+            b.maxObjects = new[] {12, 6};
+            b.parentObj = map;
+            b.splashScreen = Text("SplashScreen", Obj("Canvas").transform, "Building the battlefield").gameObject;
+            b.managerFinalPosition = Obj("ManagerPosition", null, new Vector3(0, 30, 0)).transform;
+            b.gameManager = GameManager(Obj("GameManager", null, false));
+        });
     }
 
     /// A loose crate, an explosive barrel and the river, near the first spawn area.

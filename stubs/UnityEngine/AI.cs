@@ -1,16 +1,21 @@
 // Stand-in for Unity's navigation: NavMeshSurface, NavMesh.SamplePosition and a NavMeshAgent that walks in a straight line.
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.AI
 {
+    /// <summary>
+    /// Baking keeps the boxes of the solid, unmoving colliders of the scene as the walkable surface.
+    /// </summary>
     public class NavMeshSurface : Behaviour
     {
-        public bool built;
+        public List<Bounds> baked;
 
         public void BuildNavMesh()
         {
-            built = true;
-            Engine.Log("NavMesh built on " + name);
+            baked = FindObjectsOfType<Collider>().Where(c => !c.isTrigger && (c.attachedRigidbody == null || c.attachedRigidbody.isKinematic))
+                .Select(c => c.bounds).ToList();
+            Engine.Log("NavMesh built on " + name + " over " + baked.Count + " colliders");
         }
     }
 
@@ -25,18 +30,14 @@ namespace UnityEngine.AI
     {
         public const int AllAreas = -1;
 
-        private static bool Built => Engine.SceneObjects().Any(g => g.GetComponent<NavMeshSurface>() is NavMeshSurface s && s.built);
-
-        /// The nearest top of a solid collider straight below or above the point, within maxDistance, once a surface is built.
+        /// The nearest top of a baked collider straight below or above the point, within maxDistance.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             hit = new NavMeshHit();
-            if (!Built) return false;
             var best = float.MaxValue;
-            foreach (var c in Object.FindObjectsOfType<Collider>())
+            foreach (var b in Object.FindObjectsOfType<NavMeshSurface>().Where(s => s.baked != null).SelectMany(s => s.baked))
             {
-                var b = c.bounds;
-                if (c.isTrigger || sourcePosition.x < b.min.x || sourcePosition.x > b.max.x || sourcePosition.z < b.min.z || sourcePosition.z > b.max.z) continue;
+                if (sourcePosition.x < b.min.x || sourcePosition.x > b.max.x || sourcePosition.z < b.min.z || sourcePosition.z > b.max.z) continue;
                 var d = Mathf.Abs(b.max.y - sourcePosition.y);
                 if (d > maxDistance || d >= best) continue;
                 best = d;
