@@ -14,7 +14,14 @@ public static partial class Scenes
     static void RegisterMaps()
     {
         for (var i = 1; i <= HelperFunctions.mapCount; i++) SceneManager.Register("Map" + i, i, BuildMap);
-        SceneManager.Register("Tutorial", HelperFunctions.mapCount + 1, BuildMap);
+        SceneManager.Register("Tutorial", HelperFunctions.mapCount + 1, () =>
+        {
+            BuildMap();
+            var popUps = Obj("TutorialPopUps");
+            foreach (var tip in new[] {"Shoot the zombies", "Walk into a box and press Interact", "Survive the waves"})
+                Text("PopUp", popUps.transform, tip, false);
+            Add<CanvasTutorialPopUp>(popUps);
+        });
         SceneManager.Register("RandomSkirmish", -1, BuildRandomSkirmish);
     }
 
@@ -30,6 +37,7 @@ public static partial class Scenes
         }
 
         Props();
+        Boxes();
         Add<ControllerScript>(Obj("AI Controller"));
         GameManager(Obj("GameManager"));
     }
@@ -66,6 +74,28 @@ public static partial class Scenes
         });
     }
 
+    /// Two ammo and two revive boxes, for zombie mode only.
+    static void Boxes()
+    {
+        var effect = Prefab(() => Add<ParticleSystem>(Obj("ResupplyEffect")).gameObject);
+        for (var i = 0; i < 4; i++)
+        {
+            var ammo = i < 2;
+            var box = Obj((ammo ? "AmmoBox" : "ReviveBox") + i % 2, null, SpawnAreas[i % 2] + new Vector3(ammo ? -6 : 6, 0.5f, 0));
+            box.tag = ammo ? "AmmoBox" : "ReviveBox";
+            Add<BoxCollider>(box, b =>
+            {
+                b.size = new Vector3(3, 1, 3);
+                b.isTrigger = true;
+            });
+            var script = Add<AmmoBoxScript>(box);
+            Set(script, "particleEffect", effect);
+            Set(script, "text", Text("Text", box.transform, ammo ? "Press Interact for new weapons" : "Press Interact for reinforcements").gameObject);
+            Set(script, "isAmmo", ammo);
+            Add<EnableIfGameMode>(box, e => e.zombie = true);
+        }
+    }
+
     /// A loose crate, an explosive barrel and the river, near the first spawn area.
     static void Props()
     {
@@ -96,6 +126,13 @@ public static partial class Scenes
         Add<PostProcessVolume>(Obj("DepthOfField", t), v => v.profile.settings.Add(new DepthOfField()));
         var gui = Add<GUIManager>(gm);
         gui.gameStartTransition = Obj("GameStartTransition", t, false);
+        gui.zombieGameStartTransition = Obj("ZombieStartTransition", t, false);
+        var zombie = Obj("ZombieStates", t, false);
+        gui.zombieGameStates = zombie;
+        gui.zombieKillCount = Text("KillCount", zombie.transform);
+        gui.zombieWave = Text("Wave", zombie.transform);
+        gui.wavePassedTexts = new[] {Text("WavePassed", t, "", false), Text("WavePassedShadow", t, "", false)};
+        gui.zombieBoxes = new[] {Text("AmmoResupply", t, "New weapons!", false).gameObject, Text("PlayerResupply", t, "Reinforcements!", false).gameObject};
         gui.alliedTeamNames = Texts("AlliedTeamName", gui.gameStartTransition.transform, 2);
         gui.hostileTeamNames = Texts("HostileTeamName", gui.gameStartTransition.transform, 2);
         gui.circleFullTransition = Obj("CircleTransition", t, false);

@@ -27,6 +27,7 @@ public static class Prefabs
             Resources.Register("Teams/" + Nations[team] + "/Soldier", Prefab(() => Soldier(id, marker)));
         }
 
+        Resources.Register("ZombieAI/Zombie", Prefab(Zombie));
         var bodies = Enumerable.Range(0, Nations.Length).Select(t => Prefab(() => DeadBody(t)).transform).ToArray();
         Resources.Register("Player", Prefab(() => Player(bodies)));
     }
@@ -52,6 +53,38 @@ public static class Prefabs
 
         Add<MiniMapDestroyReplacer>(Add<MeshRenderer>(Obj("MiniMapMarker", root.transform, new Vector3(0, 20, 0))).gameObject,
             m => m.replacement = deathMarker);
+        return root;
+    }
+
+    /// A zombie: walks by NavMeshAgent, hit boxes that pass damage on by their multiplier, and an attack trigger.
+    static GameObject Zombie()
+    {
+        var root = Obj("Zombie");
+        Add<UnityEngine.AI.NavMeshAgent>(root);
+        Add<Animator>(root);
+        Audio(root);
+        Add<TargetScript>(root, t => t.myTeamID = 1);
+        foreach (var (limb, y, radius, multiplier) in new[] {("Hips", 1f, 0.3f, 1), ("Head", 1.65f, 0.15f, 3)})
+        {
+            var part = Obj(limb, root.transform, new Vector3(0, y, 0));
+            Add<Rigidbody>(part, r => r.isKinematic = true);
+            Add<SphereCollider>(part, c => c.radius = radius);
+            Add<ZombieHitbox>(part, h => h.multiplier = multiplier);
+        }
+
+        var hand = Obj("Hand", root.transform, new Vector3(0, 1.2f, 0.5f));
+        hand.tag = "DamageZombie";
+        Add<SphereCollider>(hand, c =>
+        {
+            c.radius = 0.3f;
+            c.isTrigger = true;
+        });
+        Add<ZombieScript>(root, z =>
+        {
+            z.animators = new[] {new RuntimeAnimatorController {name = "ZombieBroken"}, new RuntimeAnimatorController {name = "ZombieHulk"}};
+            z.crawlAnimator = new RuntimeAnimatorController {name = "ZombieCrawl"};
+            z.marker = Add<MeshRenderer>(Obj("Marker", root.transform, new Vector3(0, 20, 0))).gameObject;
+        });
         return root;
     }
 

@@ -575,6 +575,8 @@ public class GameStateManager : MonoBehaviour
         var currentWave = (_zombiesKilled - _zombiesKilled % 50) / 50;
         GameManagerScript.GetGUIManager().zombieKillCount.SetText(_zombiesKilled.ToString());
         GameManagerScript.GetGUIManager().zombieWave.SetText(currentWave.ToString());
+        if (_zombiesKilled % 50 == 0)
+            GameManagerScript.GetGUIManager().ShowZombieWave(currentWave);
         // Every kill brings one replacement, plus a second while total kills are below the zombie
         // count, so the horde grows until that count is reached.
         Timing.RunCoroutine(SpawnZombieNow());

@@ -154,9 +154,13 @@ namespace UnityEngine
             set { _aspect = value; }
         }
 
+        private static readonly List<Camera> Enabled = new List<Camera>();
+
+        private void OnEnable() => Enabled.Add(this);
+        private void OnDisable() => Enabled.Remove(this);
+
         /// The first enabled camera tagged MainCamera.
-        public static Camera main => Engine.SceneObjects().Where(g => g.activeInHierarchy && g.CompareTag("MainCamera"))
-            .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+        public static Camera main => Enabled.FirstOrDefault(c => c.CompareTag("MainCamera"));
 
         public Ray ScreenPointToRay(Vector3 p)
         {

@@ -25,7 +25,7 @@ namespace UnityEngine
         private static readonly List<Component> Live = new List<Component>();
         private static readonly List<(Object obj, float at)> Doomed = new List<(Object, float)>();
         private static readonly List<Routine> Routines = new List<Routine>();
-        private static readonly Dictionary<(Type, string), MethodInfo> Methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, Type), (MethodInfo m, Type param)> Methods = new Dictionary<(Type, string, Type), (MethodInfo, Type)>();
 
         private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -102,7 +102,7 @@ namespace UnityEngine
         /// Every object of the scene and of DontDestroyOnLoad, active or not.
         public static IEnumerable<GameObject> SceneObjects()
         {
-            return Objects.Where(g => !g.destroyed && !g.isAsset).ToList();
+            return Objects.ToArray();
         }
 
         public static void UnloadScene()
@@ -151,33 +151,24 @@ namespace UnityEngine
                 Refresh(c);
         }
 
-        private static MethodInfo Find(Type type, string name, object arg = null)
+        private static (MethodInfo m, Type param) Find(Type type, string name, object arg = null)
         {
-            var key = (type, name + "/" + arg?.GetType().Name);
-            if (Methods.TryGetValue(key, out var m)) return m;
+            var key = (type, name, arg?.GetType());
+            if (Methods.TryGetValue(key, out var found)) return found;
+            MethodInfo m = null;
             for (var t = type; t != null && m == null; t = t.BaseType)
-            {
-                var candidates = t.GetMethods(All).Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod)
+                m = t.GetMethods(All).Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod)
                     .OrderBy(x => arg == null ? x.GetParameters().Length : x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(arg) ? 0 : 1)
-                    .ToList();
-                m = candidates.FirstOrDefault();
-            }
-
-            return Methods[key] = m;
-        }
-
-        internal static bool Has(Component c, string name)
-        {
-            return Find(c.GetType(), name) != null;
+                    .FirstOrDefault();
+            return Methods[key] = (m, m?.GetParameters().FirstOrDefault()?.ParameterType);
         }
 
         /// Calls a message method on one component; an exception is logged as Unity logs it, and play goes on.
         internal static bool Call(Component c, string name, object arg = null)
         {
-            var m = Find(c.GetType(), name, arg);
+            var (m, param) = Find(c.GetType(), name, arg);
             if (m == null) return false;
-            var ps = m.GetParameters();
-            var args = ps.Length == 0 ? null : new[] {Convert(arg, ps[0].ParameterType)};
+            var args = param == null ? null : new[] {Convert(arg, param)};
             try
             {
                 var result = m.Invoke(c, args);

@@ -212,15 +212,18 @@ namespace UnityEngine
 
         internal static Bounds WorldBox(Transform t, Vector3 center, Vector3 size)
         {
-            var b = new Bounds(t.TransformPoint(center), Vector3.zero);
-            for (var i = 0; i < 8; i++)
+            t.World(out var pos, out var rot, out var scale);
+            var c = pos + rot * Vector3.Scale(scale, center);
+            var e = Vector3.zero;
+            for (var i = 0; i < 3; i++)
             {
-                var corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
-                var p = t.TransformPoint(center + Vector3.Scale(corner, size));
-                b.Encapsulate(new Bounds(p, Vector3.zero));
+                var axis = Vector3.zero;
+                axis[i] = size[i] * scale[i] / 2;
+                var a = rot * axis;
+                e += new Vector3(Mathf.Abs(a.x), Mathf.Abs(a.y), Mathf.Abs(a.z));
             }
 
-            return b;
+            return new Bounds(c, e * 2);
         }
 
         private static List<Collider> Colliders()
@@ -230,11 +233,12 @@ namespace UnityEngine
         }
 
         /// Solid colliders outside this one's own object tree that its box touches.
-        internal static IEnumerable<Collider> Solids(Collider self)
+        internal static IEnumerable<Collider> Solids(Collider self, List<(Collider c, Bounds b)> all = null)
         {
             var box = self.bounds;
             var root = self.transform.root;
-            return Colliders().Where(c => !c.isTrigger && c.transform.root != root && c.bounds.Intersects(box));
+            return (all ?? Colliders().Select(c => (c, c.bounds)).ToList())
+                .Where(x => !x.c.isTrigger && x.b.Intersects(box) && x.c.transform.root != root).Select(x => x.c).ToList();
         }
 
         private static bool Slab(Ray ray, Bounds b, out float t, out Vector3 normal)
@@ -325,16 +329,16 @@ namespace UnityEngine
         internal static void Step()
         {
             var dt = Time.fixedDeltaTime * Time.timeScale;
-            var all = Colliders();
+            var all = Colliders().Select(c => (c, b: c.bounds)).ToList();
             foreach (var body in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToList())
             {
                 if (body.isKinematic || body.velocity == Vector3.zero || !body.gameObject.activeInHierarchy) continue;
                 body.velocity *= Mathf.Max(0, 1 - body.drag * dt);
                 var own = body.GetComponentsInChildren<Collider>().Where(c => !c.isTrigger && c.enabled).ToList();
-                var before = own.SelectMany(Solids).ToList();
+                var before = own.SelectMany(c => Solids(c, all)).ToList();
                 body.transform.position += body.velocity * dt;
                 foreach (var c in own)
-                foreach (var other in Solids(c).Where(o => !before.Contains(o)).ToList())
+                foreach (var other in Solids(c, all).Where(o => !before.Contains(o)).ToList())
                 {
                     var v = body.velocity;
                     body.velocity = Vector3.zero;
@@ -344,10 +348,10 @@ namespace UnityEngine
             }
 
             var now = new HashSet<(Collider, Collider)>();
-            foreach (var t in all.Where(c => c.isTrigger))
-            foreach (var c in all)
+            foreach (var (t, tb) in all.Where(x => x.c.isTrigger))
+            foreach (var (c, cb) in all)
             {
-                if (c == t || c.transform.root == t.transform.root || !t.bounds.Intersects(c.bounds)) continue;
+                if (c == t || !tb.Intersects(cb) || c.transform.root == t.transform.root) continue;
                 var key = t.GetInstanceID() < c.GetInstanceID() ? (t, c) : (c, t);
                 now.Add(key);
             }

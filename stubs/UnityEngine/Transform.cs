@@ -104,17 +104,49 @@ namespace UnityEngine
                 yield return g;
         }
 
-        public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
+        /// World position, rotation and scale, walking the parent chain once.
+        internal void World(out Vector3 pos, out Quaternion rot, out Vector3 scale)
+        {
+            if (parentT == null)
+            {
+                pos = localPosition;
+                rot = localRotation;
+                scale = localScale;
+                return;
+            }
+
+            parentT.World(out var pp, out var pr, out var ps);
+            pos = pp + pr * Vector3.Scale(ps, localPosition);
+            rot = pr * localRotation;
+            scale = Vector3.Scale(ps, localScale);
+        }
+
+        public Vector3 lossyScale
+        {
+            get
+            {
+                World(out _, out _, out var scale);
+                return scale;
+            }
+        }
 
         public Vector3 position
         {
-            get { return parentT == null ? localPosition : parentT.TransformPoint(localPosition); }
+            get
+            {
+                World(out var pos, out _, out _);
+                return pos;
+            }
             set { localPosition = parentT == null ? value : parentT.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
         {
-            get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
+            get
+            {
+                World(out _, out var rot, out _);
+                return rot;
+            }
             set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         }
 
@@ -150,13 +182,14 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p)
         {
-            return position + rotation * Vector3.Scale(lossyScale, p);
+            World(out var pos, out var rot, out var scale);
+            return pos + rot * Vector3.Scale(scale, p);
         }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
-            var s = lossyScale;
-            var v = Quaternion.Inverse(rotation) * (p - position);
+            World(out var pos, out var rot, out var s);
+            var v = Quaternion.Inverse(rot) * (p - pos);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
 
