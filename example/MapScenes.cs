@@ -38,6 +38,7 @@ public static partial class Scenes
 
         Props();
         Boxes();
+        Ambush();
         Add<ControllerScript>(Obj("AI Controller"));
         GameManager(Obj("GameManager"));
     }
@@ -72,6 +73,50 @@ public static partial class Scenes
             b.managerFinalPosition = Obj("ManagerPosition", null, new Vector3(0, 30, 0)).transform;
             b.gameManager = GameManager(Obj("GameManager", null, false));
         });
+    }
+
+    /// Attacker and defender spawns, two flags, a crewed MG42 and a crewed mortar, for ambush only.
+    static void Ambush()
+    {
+        foreach (var (tag, at) in new[] {("SpawnAreaAttacker", SpawnAreas[3]), ("SpawnAreaDefender", SpawnAreas[2])})
+        {
+            var root = Obj(tag, null, at);
+            root.tag = tag;
+            for (var p = 0; p < 6; p++) Obj("SpawnPoint" + p, root.transform, new Vector3(p % 3 * 3 - 3, 0, p / 3 * 3));
+        }
+
+        foreach (var (name, at) in new[] {("FlagA", new Vector3(40, 0, -35)), ("FlagB", new Vector3(65, 0, -25))})
+        {
+            var flag = Obj(name, null, at);
+            flag.tag = "CaptureFlag";
+            flag.layer = LayerMask.NameToLayer("Ignore Raycast");
+            Audio(flag, Clip("Capturing", 1)).loop = true;
+            Add<SphereCollider>(flag, c =>
+            {
+                c.radius = 10;
+                c.isTrigger = true;
+            });
+            Add<TacticalAI.TargetScript>(Obj("FlagTarget", flag.transform));
+            var cloth = Obj("Flag", flag.transform);
+            Add<SkinnedMeshRenderer>(Obj("Cloth", cloth.transform));
+            Add<CaptureFlagScript>(flag, f =>
+            {
+                f.matsArms = Prefabs.NationMaterials("Flag");
+                f.flag = cloth.transform;
+                f.miniMapMarker = Add<MeshRenderer>(Obj("MiniMapMarker", flag.transform, new Vector3(0, 20, 0))).gameObject;
+            });
+            Add<EnableIfGameMode>(flag, e => e.ambush = true);
+        }
+
+        var toAttackers = Quaternion.LookRotation(SpawnAreas[3] - SpawnAreas[2]);
+        var mg = Prefabs.MG42(null);
+        mg.transform.position = new Vector3(50, 0, -45);
+        mg.transform.rotation = toAttackers;
+        Add<EnableIfGameMode>(mg, e => e.ambush = true);
+        var mortar = Prefabs.Mortar(null);
+        mortar.transform.position = new Vector3(70, 0, -50);
+        mortar.transform.rotation = toAttackers;
+        Add<EnableIfGameMode>(mortar, e => e.ambush = true);
     }
 
     /// Two ammo and two revive boxes, for zombie mode only.
@@ -126,6 +171,16 @@ public static partial class Scenes
         Add<PostProcessVolume>(Obj("DepthOfField", t), v => v.profile.settings.Add(new DepthOfField()));
         var gui = Add<GUIManager>(gm);
         gui.gameStartTransition = Obj("GameStartTransition", t, false);
+        var ambush = Obj("AmbushStates", t, false);
+        gui.ambushGameStates = ambush;
+        gui.ambushIndicators = Texts("Indicator", ambush.transform, 2);
+        gui.ambushIndicators[0].color = HelperFunctions.TeamIdToColor(1);
+        gui.ambushIndicators[1].color = HelperFunctions.TeamIdToColor(2);
+        foreach (var i in gui.ambushIndicators) Animation(i.gameObject, ("Pulse", 0.3f));
+        gui.ambushPointBars = new[] {Image("FlagBar", ambush.transform), Image("PointsBar", ambush.transform)};
+        gui.ambushTexts = new[] {"Attack!", "Attack!", "Take all the flags!", "Take all the flags!"}.Select((x, i) => Text("Goal" + i, ambush.transform, x)).ToArray();
+        gui.captureFlag = Obj("CaptureFlag", t, false);
+        gui.captureFlagFill = Image("Fill", gui.captureFlag.transform);
         gui.zombieGameStartTransition = Obj("ZombieStartTransition", t, false);
         var zombie = Obj("ZombieStates", t, false);
         gui.zombieGameStates = zombie;

@@ -88,6 +88,117 @@ public static class Prefabs
         return root;
     }
 
+    /// A crew member of a heavy weapon: health 2, a target of the defending team, IK limbs that ragdoll.
+    static GameObject Crew(string name, Transform gun, Vector3 at)
+    {
+        var crew = Obj(name, gun, at);
+        crew.layer = LayerMask.NameToLayer("Soldier");
+        Add<Animator>(crew);
+        Audio(crew);
+        Add<TargetScript>(crew);
+        Add<DitzelGames.FastIK.FastIKFabric>(crew);
+        foreach (var (limb, y) in new[] {("Body", 1f), ("Head", 1.6f)})
+        {
+            var part = Obj(limb, crew.transform, new Vector3(0, y, 0));
+            part.layer = crew.layer;
+            Add<BoxCollider>(part, b => b.size = new Vector3(0.5f, 0.6f, 0.5f));
+            Add<Rigidbody>(part);
+            Add<SkinnedMeshRenderer>(part);
+        }
+
+        Add<AmbushSoldierHealthScript>(crew);
+        return crew;
+    }
+
+    static AmbushDefenderAppearance Appearance(GameObject gun, params GameObject[] crew)
+    {
+        return Add<AmbushDefenderAppearance>(gun, a =>
+        {
+            a.mats = NationMaterials("Heavy");
+            a.matsTrans = NationMaterials("HeavyTransparent");
+            a.meshesGER = new[] {new Mesh {name = "Body"}, new Mesh {name = "Head"}};
+            a.meshesUS = a.meshesGER;
+            a.characters = crew;
+        });
+    }
+
+    static GameObject Effect(string name) => Prefab(() =>
+    {
+        var e = Obj(name);
+        Add<ParticleSystem>(e);
+        return e;
+    });
+
+    /// The MG42 with gunner, loader, a scrolling belt and pooled bullets.
+    public static GameObject MG42(Transform parent)
+    {
+        var mg = Obj("MG42", parent);
+        var sound = Audio(mg);
+        var belt = Obj("AmmoBelt", mg.transform, new Vector3(0, 1, 0));
+        Add<MeshRenderer>(belt);
+        var barrel = Obj("Barrel", belt.transform, new Vector3(0, 0.1f, 0.5f));
+        var spawn = Obj("BulletSpawn", barrel.transform, new Vector3(0, 0, 0.8f));
+        var bullet = Prefab(() =>
+        {
+            var b = Obj("Bullet");
+            Add<TrailRenderer>(b);
+            Add<BulletScript>(b, s =>
+            {
+                s.layerMask = Physics.DefaultRaycastLayers;
+                s.damage = 16;
+                s.hitEffect = Effect("HitEffect");
+                s.missEffect = Effect("MissEffect");
+                s.hitEffectWater = Effect("WaterEffect");
+                s.bloodStream = Effect("BloodStream");
+            });
+            return b;
+        });
+        var gunner = Crew("Gunner", mg.transform, new Vector3(0, 0, -1));
+        var loader = Crew("Loader", mg.transform, new Vector3(1, 0, -1));
+        Add<MachineGunner>(gunner);
+        Add<MG_Loader>(loader);
+        Add<GermanMG42_Control>(mg, g =>
+        {
+            g.myGunner = gunner.GetComponent<MachineGunner>();
+            g.myLoader = loader.GetComponent<MG_Loader>();
+            g.myAmmoBelt = Add<AmmoBelt>(belt, a => a.gunBarrel = barrel.transform);
+            g.myAmmoScroll = Add<AmmoBeltScroll>(belt);
+            g.myFireFx = new[] {Add<ParticleSystem>(Obj("MuzzleFlash", spawn.transform), p => p.playOnAwake = false)};
+            g.fireLoopSound = Clip("MG42Loop", 2);
+            g.ceaseFireSound = Clip("MG42Cease", 0.5f);
+            g.chargingHandleSound = Clip("ChargingHandle", 0.8f);
+            g.bulletObject = bullet;
+            g.bulletSpawn = spawn.transform;
+            Set(g, "layerMask", (LayerMask) (1 << LayerMask.NameToLayer("Terrain")));
+        });
+        Appearance(mg, gunner, loader);
+        return mg;
+    }
+
+    /// The mortar with its crew, barrel end and shell.
+    public static GameObject Mortar(Transform parent)
+    {
+        var mortar = Obj("Mortar", parent);
+        Audio(mortar);
+        var end = Obj("BarrelEnd", mortar.transform, new Vector3(0, 1, 0.3f));
+        end.transform.localRotation = Quaternion.Euler(-60, 0, 0);
+        Add<ParticleSystem>(end, p => p.playOnAwake = false);
+        var shell = Prefab(() =>
+        {
+            var s = Obj("MortarShell");
+            Add<SphereCollider>(s, c => c.radius = 0.1f);
+            return Add<Rigidbody>(s);
+        });
+        Add<MortarAction>(mortar, m =>
+        {
+            m.fireSound = Clip("MortarFire", 1);
+            m.mortarPrefab = shell;
+            m.mortarBarrelEnd = end.transform;
+        });
+        Appearance(mortar, Crew("Loader", mortar.transform, new Vector3(0, 0, -1)), Crew("Spotter", mortar.transform, new Vector3(1, 0, -1)));
+        return mortar;
+    }
+
     /// What the player leaves when killed: the death camera, blood, a ragdoll and 5 points off the team.
     static GameObject DeadBody(int team)
     {

@@ -48,7 +48,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material sharedMaterial;
+        public Material sharedMaterial = new Material("Default-Material");
         private bool _ownMaterial;
 
         /// The first read gives this renderer its own copy of the shared material, as Unity does.
