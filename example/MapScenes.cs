@@ -23,10 +23,11 @@ public static partial class Scenes
             Add<CanvasTutorialPopUp>(popUps);
         });
         SceneManager.Register("RandomSkirmish", -1, BuildRandomSkirmish);
+        SceneManager.Register("PerformanceTester", -1, BuildPerformanceTester);
     }
 
-    /// A battle map: ground, spawn areas, the Tactical AI controller and the game manager with its HUD.
-    static void BuildMap()
+    /// Ground and three spawn areas.
+    static void Battlefield()
     {
         Box("Ground", null, new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), LayerMask.NameToLayer("Terrain"));
         foreach (var (area, i) in SpawnAreas.Take(3).Select((a, i) => (a, i)))
@@ -35,7 +36,37 @@ public static partial class Scenes
             spawn.tag = "SpawnArea";
             for (var p = 0; p < 6; p++) Obj("SpawnPoint" + p, spawn.transform, new Vector3(p % 3 * 3 - 3, 0, p / 3 * 3));
         }
+    }
 
+    /// The performance tester: a battlefield where both teams fight at once, with the AI count and cycle sliders.
+    static void BuildPerformanceTester()
+    {
+        Battlefield();
+        var cam = Obj("SpectatorCamera", null, new Vector3(0, 60, -120));
+        cam.tag = "MainCamera";
+        cam.transform.LookAt(Vector3.zero);
+        Add<Camera>(cam);
+        Add<ControllerScript>(Obj("AI Controller"));
+        GameManager(Obj("GameManager"));
+        var canvas = Obj("Canvas").transform;
+        Add<PerformanceTesterScript>(Obj("PerformanceTester"), p =>
+        {
+            p.sliderAiCount = Slider("AiCountSlider", canvas, 2, 200);
+            p.sliderAiCycle = Add<UnityEngine.UI.Slider>(Obj("AiCycleSlider", canvas), c =>
+            {
+                c.minValue = 0.05f;
+                c.maxValue = 2f;
+            });
+            p.textAiCount = Text("AiCount", canvas);
+            p.textAiCycle = Text("AiCycle", canvas);
+            p.fpsCounter = Text("Fps", canvas);
+        });
+    }
+
+    /// A battle map: ground, spawn areas, the Tactical AI controller and the game manager with its HUD.
+    static void BuildMap()
+    {
+        Battlefield();
         Props();
         Boxes();
         Ambush();

@@ -68,7 +68,7 @@ public class PerformanceTesterScript : MonoBehaviour
 
     void ToMainMenu()
     {
-        PlayerPrefs.GetInt("QUIT_TO_MENU", 1);
+        PlayerPrefs.SetInt("QUIT_TO_MENU", 1);
         SceneManager.LoadScene("LoadingMenu");
     }
 
