@@ -24,6 +24,7 @@ public static partial class Scenes
         });
         SceneManager.Register("RandomSkirmish", -1, BuildRandomSkirmish);
         SceneManager.Register("PerformanceTester", -1, BuildPerformanceTester);
+        SceneManager.Register("CommanderMap", -1, BuildCommanderMap);
     }
 
     /// Ground and three spawn areas.

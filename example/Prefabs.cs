@@ -53,6 +53,7 @@ public static class Prefabs
 
         Add<MiniMapDestroyReplacer>(Add<MeshRenderer>(Obj("MiniMapMarker", root.transform, new Vector3(0, 20, 0))).gameObject,
             m => m.replacement = deathMarker);
+        root.GetComponent<TargetScript>().targetObjectTransform = root.transform.Find("Hips");
         return root;
     }
 
@@ -107,6 +108,7 @@ public static class Prefabs
         }
 
         Add<AmbushSoldierHealthScript>(crew);
+        crew.GetComponent<TargetScript>().targetObjectTransform = crew.transform.Find("Body");
         return crew;
     }
 

@@ -38,10 +38,11 @@ namespace TacticalAI
     }
 
     /// <summary>
-    /// Registers a target for its team while enabled.
+    /// Registers a target for its team while enabled; others aim at targetObjectTransform (this object when unset).
     /// </summary>
     public class TargetScript : MonoBehaviour
     {
+        public Transform targetObjectTransform;
         public int myTeamID;
         public int[] alliedTeamsIDs = new int[0];
         public int[] enemyTeamsIDs = new int[0];
@@ -49,7 +50,7 @@ namespace TacticalAI
 
         private void OnEnable()
         {
-            _target = new Target {transform = transform, owner = this};
+            _target = new Target {transform = targetObjectTransform ? targetObjectTransform : transform, owner = this};
             ControllerScript.Targets.Add(_target);
         }
 
