@@ -68,11 +68,12 @@ public static partial class Scenes
     static void BuildMap()
     {
         Battlefield();
+        Add<ControllerScript>(Obj("AI Controller"));
+        GameManager(Obj("GameManager"));
         Props();
         Boxes();
         Ambush();
-        Add<ControllerScript>(Obj("AI Controller"));
-        GameManager(Obj("GameManager"));
+        Dressing();
     }
 
     /// The random map: SkirmishMapBuilder drops obstacles onto the ground, then starts the battle on it.
@@ -228,6 +229,9 @@ public static partial class Scenes
         gui.gameOverText = Text("GameOverText", gui.gameOverTransition.transform, "Victory!");
         gui.gameOverStuff = new[] {Obj("DefeatStuff", t, false), Obj("VictoryStuff", t, false)};
         gui.playerSpawnTransition = Obj("SpawnTransition", t, false);
+        Add<FadeInScript>(Image("Fade", gui.playerSpawnTransition.transform).gameObject);
+        Add<FadeInScript>(Text("Title", gui.gameStartTransition.transform, "Battle!").gameObject);
+        Add<RandomIcon>(Image("Icon", gui.gameStartTransition.transform).gameObject, r => r.icons = new[] {new Sprite {name = "Eagle"}, new Sprite {name = "Star"}});
 
         var player = Obj("PlayerStates", t);
         gui.playerStates = player;
@@ -254,6 +258,7 @@ public static partial class Scenes
                 c.orthographicSize = 40;
             });
             Add<MiniMap>(cam);
+            Add<AspectRatio>(cam);
             return cam;
         });
         gui.pauseMenu = Obj("PauseMenu", t, false);

@@ -76,7 +76,13 @@ public static partial class Scenes
             m.mainMenuRanking = ranking;
             m.mainMenuCommand = command;
             m.chooseTeamShowcase = Obj("ChooseTeamShowcase");
-            Obj("Soldier", m.chooseTeamShowcase.transform);
+            var soldier = Obj("Soldier", m.chooseTeamShowcase.transform);
+            Add<Animator>(Obj("Model", soldier.transform));
+            Audio(soldier);
+            Add<ActivateAnimationTrigger>(soldier, a => a.soundDistributor = menu.GetComponent<SoundDistributor>());
+            var zombieIdle = Obj("ZombieIdle", zombie.transform);
+            Add<Animator>(Obj("Model", zombieIdle.transform));
+            Add<RandomIdleAnimationZombie>(zombieIdle);
             m.showcase = showcase;
             m.showcaseObjects = showcaseObjects;
             m.camAnimator = camAnimator;

@@ -54,6 +54,7 @@ public static class Prefabs
         Add<MiniMapDestroyReplacer>(Add<MeshRenderer>(Obj("MiniMapMarker", root.transform, new Vector3(0, 20, 0))).gameObject,
             m => m.replacement = deathMarker);
         root.GetComponent<TargetScript>().targetObjectTransform = root.transform.Find("Hips");
+        Add<SoldierMovingFX>(Obj("Foot", root.transform));
         return root;
     }
 
@@ -128,6 +129,7 @@ public static class Prefabs
     {
         var e = Obj(name);
         Add<ParticleSystem>(e);
+        Add<ReplayParticlesOnEnable>(e);
         return e;
     });
 
@@ -263,6 +265,9 @@ public static class Prefabs
         Add<Camera>(camObj, c => c.fieldOfView = 65);
         Add<camerarotate>(camObj, c => c.body = body.transform);
         var firer = Add<raycastfire>(Obj("RayFirer", camObj.transform));
+        var focus = Obj("DepthOfFieldProbe", camObj.transform);
+        Add<DetailsEnabler>(focus, d => d.detailString = "EFFECTS");
+        Add<DynamicDeapthOfField>(focus, d => d.layerMask = Physics.DefaultRaycastLayers);
         var weaponCam = Add<Camera>(Obj("WeaponCamera", camObj.transform), c => c.fieldOfView = 32);
         var grenade = Prefab(() =>
         {

@@ -92,6 +92,9 @@ public class AmbushTests : HostTest
         Run("wait 5");
         var pool = GameManagerScript.GetPoolManager();
         var bullet = Obj("MG42").GetComponent<GermanMG42_Control>().bulletObject;
+        Object.Destroy(Obj("MG42"));
+        Object.Destroy(Obj("Mortar"));
+        Run("wait 3.5");
         var hips = Object.FindObjectsOfType<HealthScript>().First(h => h.GetComponent<TargetScript>().myTeamID == 1).transform.Find("Hips");
         Physics.Raycast(hips.position + new Vector3(0, 0, -20), Vector3.forward, out var hit);
         var enemy = hit.collider.GetComponent<HitBox>().myScript;

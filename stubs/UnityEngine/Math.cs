@@ -513,10 +513,19 @@ namespace UnityEngine
             return to * t + from * (1f - t);
         }
 
+        /// Smooth noise between 0 and 1: lattice values blended with a smoothstep.
         public static float PerlinNoise(float x, float y)
         {
-            var h = Math.Sin(x * 12.9898 + y * 78.233) * 43758.5453;
-            return (float) (h - Math.Floor(h));
+            float Lattice(int i, int j)
+            {
+                var h = (uint) (i * 374761393 + j * 668265263);
+                h = (h ^ (h >> 13)) * 1274126177;
+                return (h ^ (h >> 16)) / (float) uint.MaxValue;
+            }
+
+            int x0 = FloorToInt(x), y0 = FloorToInt(y);
+            float fx = SmoothStep(0, 1, x - x0), fy = SmoothStep(0, 1, y - y0);
+            return Lerp(Lerp(Lattice(x0, y0), Lattice(x0 + 1, y0), fx), Lerp(Lattice(x0, y0 + 1), Lattice(x0 + 1, y0 + 1), fx), fy);
         }
 
         public static float DeltaAngle(float current, float target)
