@@ -62,7 +62,7 @@ public class playercontroller : MonoBehaviour
     {
         var gui = GameManagerScript.GetGUIManager();
         if (!gui) return;
-        foreach (var t in gui.healthText) t.SetText(((int) Mathf.Ceil(health)).ToString());
+        foreach (var t in gui.healthText) t.SetText(Mathf.CeilToInt(health).ToString());
         var color = Color.Lerp(Color.red, Color.white, health / maxhealth);
         if (gui.healthColorImage) gui.healthColorImage.color = color;
         if (gui.healthColorImage2) gui.healthColorImage2.color = color;

@@ -16,7 +16,6 @@ namespace MEC
     public struct CoroutineHandle
     {
         internal int id;
-        public bool IsValid => id != 0;
     }
 
     /// <summary>
@@ -54,8 +53,6 @@ namespace MEC
             };
         }
 
-        public static float LocalTime => Time.time;
-        public static float DeltaTime => Time.deltaTime;
         public static float WaitForOneFrame => float.NegativeInfinity;
 
         public static float WaitForSeconds(float waitTime)
@@ -116,11 +113,6 @@ namespace MEC
         public static int KillCoroutines(CoroutineHandle handle)
         {
             return Routines.RemoveAll(r => r.id == handle.id);
-        }
-
-        public static bool IsRunning(CoroutineHandle handle)
-        {
-            return Routines.Any(r => r.id == handle.id);
         }
     }
 

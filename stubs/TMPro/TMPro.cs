@@ -12,7 +12,6 @@ namespace TMPro
     {
         public string text = "";
         public TMP_FontAsset font;
-        public float fontSize = 36f;
 
         public void SetText(string sourceText)
         {

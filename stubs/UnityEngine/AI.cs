@@ -54,8 +54,6 @@ namespace UnityEngine.AI
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;
-        public float angularSpeed = 120f;
-        public float acceleration = 8f;
         public float stoppingDistance;
         public bool isStopped;
         public bool updateRotation = true;
@@ -64,8 +62,6 @@ namespace UnityEngine.AI
 
         public Vector3 velocity { get; private set; }
         public bool hasPath => _hasPath;
-        public bool isOnNavMesh => enabled;
-        public float remainingDistance => _hasPath ? Vector3.Distance(transform.position, _destination) : 0;
 
         public Vector3 destination
         {
@@ -78,17 +74,6 @@ namespace UnityEngine.AI
             if (!enabled) return false;
             _destination = target;
             _hasPath = true;
-            return true;
-        }
-
-        public void ResetPath()
-        {
-            _hasPath = false;
-        }
-
-        public bool Warp(Vector3 position)
-        {
-            transform.position = position;
             return true;
         }
 

@@ -41,10 +41,6 @@ namespace UnityEngine
     {
     }
 
-    public class Texture : Object
-    {
-    }
-
     public class Renderer : Component
     {
         public bool enabled = true;
@@ -77,12 +73,6 @@ namespace UnityEngine
             set { material = value.FirstOrDefault(); }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return new[] {sharedMaterial}; }
-            set { sharedMaterial = value.FirstOrDefault(); }
-        }
-
         /// World box of the object: the mesh's bounds (a unit cube when none) scaled and placed by the transform.
         public Bounds bounds
         {
@@ -113,10 +103,6 @@ namespace UnityEngine
         }
     }
 
-    public class LineRenderer : Renderer
-    {
-    }
-
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
@@ -142,8 +128,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public int cullingMask = -1;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         private float _aspect = -1;
 
@@ -225,17 +209,15 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
-        public float spatialBlend;
         private float _until = -1, _oneShotsUntil = -1;
-        private bool _looping;
+        private bool _playing;
 
         private void OnEnable()
         {
             if (playOnAwake && clip != null) Play();
         }
 
-        public bool isPlaying => _looping || Time.unscaledTime < _until || Time.unscaledTime < _oneShotsUntil;
+        public bool isPlaying => _playing && (loop || Time.unscaledTime < _until) || Time.unscaledTime < _oneShotsUntil;
 
         private float Length(AudioClip c) => c.length / Mathf.Max(0.01f, Mathf.Abs(pitch));
 
@@ -243,7 +225,7 @@ namespace UnityEngine
         {
             if (clip == null) return;
             _until = Time.unscaledTime + Length(clip);
-            _looping = loop;
+            _playing = true;
             Engine.Trace("sound " + name + ": " + clip.name + (loop ? " (loop)" : ""));
         }
 
@@ -257,7 +239,7 @@ namespace UnityEngine
         public void Stop()
         {
             _until = _oneShotsUntil = -1;
-            _looping = false;
+            _playing = false;
         }
 
         public void Pause()
@@ -375,7 +357,6 @@ namespace UnityEngine
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        public bool applyRootMotion;
         private Dictionary<string, object> _parameters = new Dictionary<string, object>();
         private HashSet<string> _triggers = new HashSet<string>();
         public string currentState;
@@ -409,12 +390,10 @@ namespace UnityEngine
             Engine.Trace("animator " + name + ": trigger " + n);
         }
 
-        public void ResetTrigger(string n) => _triggers.Remove(n);
         public bool IsTriggerSet(string n) => _triggers.Contains(n);
         public void SetBool(string n, bool v) => Set(n, v);
         public void SetFloat(string n, float v) => Set(n, v);
         public void SetInteger(string n, int v) => Set(n, v);
-        public bool GetBool(string n) => _parameters.TryGetValue(n, out var v) && v is bool b && b;
         public float GetFloat(string n) => _parameters.TryGetValue(n, out var v) && v is float f ? f : 0;
         public int GetInteger(string n) => _parameters.TryGetValue(n, out var v) && v is int i ? i : 0;
 

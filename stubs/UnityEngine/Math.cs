@@ -14,7 +14,6 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public float magnitude => Mathf.Sqrt(x * x + y * y);
         public float sqrMagnitude => x * x + y * y;
         public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
@@ -25,7 +24,6 @@ namespace UnityEngine
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
         public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
@@ -51,7 +49,6 @@ namespace UnityEngine
         public static Vector3 left => new Vector3(-1, 0, 0);
         public static Vector3 right => new Vector3(1, 0, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
-        public static Vector3 back => new Vector3(0, 0, -1);
 
         public float this[int i]
         {
@@ -71,13 +68,6 @@ namespace UnityEngine
         public void Normalize()
         {
             this = Normalize(this);
-        }
-
-        public void Set(float nx, float ny, float nz)
-        {
-            x = nx;
-            y = ny;
-            z = nz;
         }
 
         public static Vector3 Normalize(Vector3 v)
@@ -125,20 +115,6 @@ namespace UnityEngine
         }
 
         public static Vector3 ClampMagnitude(Vector3 v, float max) => v.magnitude > max ? v.normalized * max : v;
-        public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - n.normalized * Dot(v, n.normalized);
-    }
-
-    public struct Vector4
-    {
-        public float x, y, z, w;
-
-        public Vector4(float x, float y, float z, float w)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
     }
 
     public struct Quaternion
@@ -317,12 +293,6 @@ namespace UnityEngine
             return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t,
                 a.w + (b.w - a.w) * t).normalized;
         }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            var angle = Angle(from, to);
-            return angle == 0 ? to : Slerp(from, to, Mathf.Min(1, maxDegreesDelta / angle));
-        }
     }
 
     public struct Color
@@ -338,14 +308,7 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
-        public static Color yellow => new Color(1, 0.92f, 0.016f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color grey => gray;
-        public static Color clear => new Color(0, 0, 0, 0);
         public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
         public static Color operator *(Color c, Color d) => new Color(c.r * d.r, c.g * d.g, c.b * d.b, c.a * d.a);
         public static Color operator +(Color c, Color d) => new Color(c.r + d.r, c.g + d.g, c.b + d.b, c.a + d.a);
@@ -400,14 +363,6 @@ namespace UnityEngine
             return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
         }
 
-        public void Encapsulate(Bounds b)
-        {
-            var lo = Vector3.Min(min, b.min);
-            var hi = Vector3.Max(max, b.max);
-            center = (lo + hi) / 2;
-            extents = (hi - lo) / 2;
-        }
-
         public bool Intersects(Bounds b)
         {
             return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y &&
@@ -447,8 +402,6 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName) => Array.IndexOf(Names, layerName);
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
-
         public static int GetMask(params string[] layerNames)
         {
             var m = 0;
@@ -468,13 +421,11 @@ namespace UnityEngine
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float Epsilon = float.Epsilon;
         public static float Sin(float f) => (float) Math.Sin(f);
         public static float Cos(float f) => (float) Math.Cos(f);
         public static float Tan(float f) => (float) Math.Tan(f);
         public static float Asin(float f) => (float) Math.Asin(f);
         public static float Acos(float f) => (float) Math.Acos(f);
-        public static float Atan(float f) => (float) Math.Atan(f);
         public static float Atan2(float y, float x) => (float) Math.Atan2(y, x);
         public static float Sqrt(float f) => (float) Math.Sqrt(f);
         public static float Abs(float f) => Math.Abs(f);
@@ -484,27 +435,19 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Pow(float f, float p) => (float) Math.Pow(f, p);
-        public static float Exp(float p) => (float) Math.Exp(p);
-        public static float Log(float f) => (float) Math.Log(f);
-        public static float Floor(float f) => (float) Math.Floor(f);
-        public static float Ceil(float f) => (float) Math.Ceiling(f);
         public static float Round(float f) => (float) Math.Round(f, MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int) Math.Floor(f);
         public static int CeilToInt(float f) => (int) Math.Ceiling(f);
         public static int RoundToInt(float f) => (int) Math.Round(f, MidpointRounding.ToEven);
-        public static float Sign(float f) => f >= 0 ? 1 : -1;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
-        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
-        public static float PingPong(float t, float length) => length - Abs(Repeat(t, length * 2) - length);
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), 1e-5f);
+        public static float Repeat(float t, float length) => Clamp(t - FloorToInt(t / length) * length, 0, length);
 
         public static float MoveTowards(float current, float target, float maxDelta) =>
-            Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+            Abs(target - current) <= maxDelta ? target : current + (target > current ? maxDelta : -maxDelta);
 
         public static float SmoothStep(float from, float to, float t)
         {
@@ -533,8 +476,6 @@ namespace UnityEngine
             var d = Repeat(target - current, 360f);
             return d > 180f ? d - 360f : d;
         }
-
-        public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
     }
 
     public static class Random
@@ -554,32 +495,12 @@ namespace UnityEngine
 
         public static float value => (float) _rng.NextDouble();
 
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                var v = insideUnitSphere;
-                while (v.sqrMagnitude < 1e-6f) v = insideUnitSphere;
-                return v.normalized;
-            }
-        }
-
         public static Vector3 insideUnitSphere
         {
             get
             {
                 Vector3 v;
                 do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1);
-                return v;
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                Vector2 v;
-                do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1);
                 return v;
             }
         }

@@ -183,7 +183,6 @@ namespace UnityEngine
         }
 
         internal override bool IsEnabled => enabledField;
-        public bool isActiveAndEnabled => enabledField && owner.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -203,15 +202,6 @@ namespace UnityEngine
             Engine.StopCoroutines(this, routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this, null);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public enum SendMessageOptions
@@ -370,11 +360,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

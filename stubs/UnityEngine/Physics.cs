@@ -107,12 +107,6 @@ namespace UnityEngine
             isGrounded = (flags & CollisionFlags.Below) != 0 || Physics.Raycast(bounds.center, Vector3.down, bounds.extents.y + 0.1f);
             return flags;
         }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(speed * Time.deltaTime);
-            return isGrounded;
-        }
     }
 
     [Flags]
@@ -132,10 +126,8 @@ namespace UnityEngine
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public bool isKinematic;
-        public bool useGravity = true;
         public float mass = 1f;
         public float drag;
-        public float angularDrag = 0.05f;
 
         public Vector3 position
         {
@@ -176,13 +168,6 @@ namespace UnityEngine
 
         public void AddRelativeTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) =>
             AddTorque(transform.rotation * new Vector3(x, y, z), mode);
-
-        public void AddExplosionForce(float force, Vector3 at, float radius, float upwards = 0, ForceMode mode = ForceMode.Force)
-        {
-            var d = transform.position - at;
-            if (d.magnitude > radius) return;
-            AddForce((d.normalized + Vector3.up * upwards).normalized * force * (1 - d.magnitude / radius), mode);
-        }
     }
 
     public struct RaycastHit

@@ -10,7 +10,6 @@ namespace UnityEngine
         internal int framesLeft = 10;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
     }
 }
 
@@ -50,8 +49,6 @@ namespace UnityEngine.SceneManagement
             _pending = null;
             sceneLoaded = null;
         }
-
-        public static int sceneCountInBuildSettings => Scenes.Count(s => s.index >= 0);
 
         public static Scene GetActiveScene() => _active;
 

@@ -11,11 +11,9 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => Engine.FrameTime;
         public static float fixedDeltaTime => Engine.FrameTime;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeSinceLevelLoad { get; private set; }
         public static int frameCount { get; private set; }
 
@@ -56,9 +54,8 @@ namespace UnityEngine
     {
         private static readonly HashSet<string> Held = new HashSet<string>();
         private static readonly HashSet<string> Down = new HashSet<string>();
-        private static readonly HashSet<string> Up = new HashSet<string>();
         private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
-        private static Vector2 _scroll, _scrollNext;
+        private static Vector2 _scroll;
 
         private static readonly Dictionary<string, string> Bound = new Dictionary<string, string>
         {
@@ -81,7 +78,7 @@ namespace UnityEngine
 
         public static void Release(string name)
         {
-            if (Held.Remove(name)) Up.Add(name);
+            Held.Remove(name);
         }
 
         public static void Tap(string name)
@@ -113,34 +110,23 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             Down.Clear();
-            Up.Clear();
             foreach (var n in pendingRelease) Held.Remove(n);
             pendingRelease.Clear();
             _scroll = Vector2.zero;
         }
 
         public static bool anyKeyDown => Down.Count > 0;
-        public static bool anyKey => Held.Count > 0;
         public static Vector2 mouseScrollDelta => _scroll;
-        public static bool GetKey(KeyCode key) => In(Held, key.ToString());
         public static bool GetKeyDown(KeyCode key) => In(Down, key.ToString());
-        public static bool GetKeyUp(KeyCode key) => In(Up, key.ToString());
         public static bool GetKeyDown(string key) => In(Down, key);
         public static bool GetButton(string name) => In(Held, name);
         public static bool GetButtonDown(string name) => In(Down, name);
-        public static bool GetButtonUp(string name) => In(Up, name);
         public static bool GetMouseButton(int b) => In(Held, "Mouse" + b);
         public static bool GetMouseButtonDown(int b) => In(Down, "Mouse" + b);
-        public static bool GetMouseButtonUp(int b) => In(Up, "Mouse" + b);
 
         public static float GetAxis(string name)
         {
             return Axes.TryGetValue(name, out var v) ? v : GetButton(name) ? 1 : 0;
-        }
-
-        public static float GetAxisRaw(string name)
-        {
-            return GetAxis(name);
         }
     }
 
@@ -158,14 +144,9 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 
-        public static string GetString(string key, string defaultValue = "") =>
-            Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-
         public static void SetInt(string key, int value) => Values[key] = value;
         public static void SetFloat(string key, float value) => Values[key] = value;
-        public static void SetString(string key, string value) => Values[key] = value;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static IEnumerable<KeyValuePair<string, object>> All => Values.OrderBy(p => p.Key, StringComparer.Ordinal);
 
@@ -251,7 +232,6 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isPlaying => true;
-        public static int targetFrameRate = -1;
 
         public static void Quit()
         {
@@ -281,10 +261,6 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0)
         {
         }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0)
-        {
-        }
     }
 
     /// Editor-only drawing: does nothing in a running game.
@@ -293,10 +269,6 @@ namespace UnityEngine
         public static Color color;
 
         public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-
-        public static void DrawWireSphere(Vector3 center, float radius)
         {
         }
     }

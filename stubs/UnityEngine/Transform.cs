@@ -26,11 +26,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentT == null ? 0 : parentT.children.IndexOf(this);
-        }
-
         public IEnumerator GetEnumerator()
         {
             return new List<Transform>(children).GetEnumerator();
@@ -64,11 +59,6 @@ namespace UnityEngine
             return b == 0 ? a : a / b;
         }
 
-        public void DetachChildren()
-        {
-            foreach (var c in new List<Transform>(children)) c.SetParent(null);
-        }
-
         public Transform Find(string n)
         {
             var t = this;
@@ -87,13 +77,6 @@ namespace UnityEngine
             }
 
             return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentT)
-                if (t == p) return true;
-            return false;
         }
 
         internal IEnumerable<GameObject> Descendants(bool self)
@@ -180,27 +163,11 @@ namespace UnityEngine
             set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
-        public Vector3 TransformPoint(Vector3 p)
-        {
-            World(out var pos, out var rot, out var scale);
-            return pos + rot * Vector3.Scale(scale, p);
-        }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             World(out var pos, out var rot, out var s);
             var v = Quaternion.Inverse(rot) * (p - pos);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
-        }
-
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 d)
-        {
-            return Quaternion.Inverse(rotation) * d;
         }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)

@@ -10,7 +10,6 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite;
         public Sprite overrideSprite;
         public float fillAmount = 1f;
     }
