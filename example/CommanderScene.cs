@@ -57,7 +57,7 @@ public static partial class Scenes
         var builder = Obj("MapBuilder");
         foreach (var (group, names) in new[] {("Trees", new[] {"Tree", "Bush"}), ("Rocks", new[] {"Rock", "Ruin"})})
         {
-            var g = Obj(group, builder.transform, new Vector3(0, -500, 0));
+            var g = Obj(group, builder.transform, new Vector3(0, -500, 0), false);
             foreach (var n in names)
                 Add<CommanderObjectSetUp>(Box(n, g.transform, Vector3.zero, new Vector3(1, 2, 1)), s =>
                 {

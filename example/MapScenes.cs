@@ -85,7 +85,8 @@ public static partial class Scenes
         var builder = Obj("MapBuilder", null, new Vector3(0, 20, 0));
         foreach (var (group, names) in new[] {("Rocks", new[] {"Rock", "Boulder"}), ("Houses", new[] {"House", "Barn"})})
         {
-            var g = Obj(group, builder.transform);
+            // Inactive, as prefabs are: the templates stay put, the builder's copies fall.
+            var g = Obj(group, builder.transform, false);
             foreach (var n in names)
             {
                 var obstacle = Box(n, g.transform, new Vector3(0, 200, 0), n == "Rock" ? Vector3.one * 2 : new Vector3(6, 4, 6));

@@ -72,7 +72,7 @@ public class AmbushTests : HostTest
         Assert.Contains("animator Loader: isFiring = True", Log.ToString());
         Assert.NotEqual(Vector2.zero, Obj("MG42/AmmoBelt").GetComponent<Renderer>().material.GetTextureOffset("_MainTex"));
         Assert.NotNull(Obj("MortarShell(Clone)"));
-        Assert.Contains(Engine.SceneObjects(), g => g.name == "MortarShell(Clone)" && g.transform.position.y > 150);
+        Assert.Contains(Engine.SceneObjects(), g => g.name == "MortarShell(Clone)" && g.transform.position.y < 0.2f);
 
         var gunner = Obj("Gunner");
         gunner.SendMessage("Damage", 2f);

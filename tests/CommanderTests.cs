@@ -57,11 +57,12 @@ public class CommanderTests : HostTest
         Assert.Equal(10, Time.timeScale);
         var copies = Obj("Ground/GeneratedMapStuff").transform.Cast<Transform>().ToList();
         Assert.InRange(copies.Count, 6, 11);
-        copies[0].position = new Vector3(0, -5, 0);
+        copies[0].position = new Vector3(100, 30, 0);
         Run("wait 2.6");
         Assert.Equal(1, Time.timeScale);
         Assert.False(copies[0]);
         Assert.All(copies.Skip(1), c => Assert.True(c.GetComponent<Rigidbody>().isKinematic));
+        Assert.All(copies.Skip(1), c => Assert.Equal(0.05f, c.GetComponent<Collider>().bounds.min.y, 3));
         Assert.Contains("NavMesh built on Ground", Log.ToString());
         Assert.True(Obj("Canvas/MapFinished").activeSelf);
         Run("wait 3.6");

@@ -25,6 +25,7 @@ public class RandomMapTests : HostTest
         Assert.Equal(1, Time.timeScale);
         Assert.Null(Obj("Map").transform.parent);
         Assert.All(Obj("Map").GetComponentsInChildren<Rigidbody>(), b => Assert.True(b.isKinematic));
+        Assert.All(Obj("Map").GetComponentsInChildren<Rigidbody>(), b => Assert.Equal(0, b.GetComponent<Collider>().bounds.min.y, 3));
         Assert.All(Obj("Map").GetComponentsInChildren<MeshCollider>(), c => Assert.False(c.convex));
         var areas = GameObject.FindGameObjectsWithTag("SpawnArea");
         Assert.Contains(areas.Length, new[] {4, 9});

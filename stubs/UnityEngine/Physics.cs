@@ -119,13 +119,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Forces change velocity, velocity moves non-kinematic bodies, drag slows them; no gravity.
+    /// Forces change velocity, velocity moves non-kinematic bodies, drag slows them, gravity pulls them down.
     /// </summary>
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public bool isKinematic;
+        public bool useGravity = true;
         public float mass = 1f;
         public float drag;
 
@@ -193,6 +194,7 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
+        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         private static readonly HashSet<(Collider, Collider)> Touching = new HashSet<(Collider, Collider)>();
 
         internal static Bounds WorldBox(Transform t, Vector3 center, Vector3 size)
@@ -218,12 +220,11 @@ namespace UnityEngine
         }
 
         /// Solid colliders outside this one's own object tree that its box touches.
-        internal static IEnumerable<Collider> Solids(Collider self, List<(Collider c, Bounds b)> all = null)
+        internal static IEnumerable<Collider> Solids(Collider self)
         {
             var box = self.bounds;
             var root = self.transform.root;
-            return (all ?? Colliders().Select(c => (c, c.bounds)).ToList())
-                .Where(x => !x.c.isTrigger && x.b.Intersects(box) && x.c.transform.root != root).Select(x => x.c).ToList();
+            return Colliders().Where(c => !c.isTrigger && c.bounds.Intersects(box) && c.transform.root != root).ToList();
         }
 
         private static bool Slab(Ray ray, Bounds b, out float t, out Vector3 normal)
@@ -310,23 +311,45 @@ namespace UnityEngine
                 body.gameObject.SendMessage(name, arg, SendMessageOptions.DontRequireReceiver);
         }
 
-        /// Once a frame: bodies move, then touching pairs with a trigger get OnTriggerEnter and OnTriggerExit.
+        /// Once a frame: bodies fall and move, then touching pairs with a trigger get OnTriggerEnter and OnTriggerExit.
         internal static void Step()
         {
             var dt = Time.fixedDeltaTime * Time.timeScale;
             var all = Colliders().Select(c => (c, b: c.bounds)).ToList();
             foreach (var body in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToList())
             {
-                if (body.isKinematic || body.velocity == Vector3.zero || !body.gameObject.activeInHierarchy) continue;
+                if (body.isKinematic || !body.useGravity && body.velocity == Vector3.zero || !body.gameObject.activeInHierarchy) continue;
+                var own = body.GetComponentsInChildren<Collider>();
+                var boxes = own.Where(c => !c.isTrigger && c.enabled).Select(c => (c, b: c.bounds)).ToList();
+                // A body with no collider of its own is a point at its position.
+                if (boxes.Count == 0) boxes.Add((null, new Bounds(body.transform.position, Vector3.zero)));
+                var solids = all.Where(x => !x.c.isTrigger && !own.Contains(x.c)).ToList();
+                if (body.useGravity) body.velocity += gravity * dt;
+                // A solid right below the body holds it up.
+                if (body.velocity.y < 0 && boxes.Any(o => solids.Any(s => s.b.max.y <= o.b.center.y &&
+                                                                         s.b.Intersects(new Bounds(o.b.center + Vector3.down * 0.01f, o.b.size)))))
+                    body.velocity.y = 0;
                 body.velocity *= Mathf.Max(0, 1 - body.drag * dt);
-                var own = body.GetComponentsInChildren<Collider>().Where(c => !c.isTrigger && c.enabled).ToList();
-                var before = own.SelectMany(c => Solids(c, all)).ToList();
-                body.transform.position += body.velocity * dt;
-                foreach (var c in own)
-                foreach (var other in Solids(c, all).Where(o => !before.Contains(o)).ToList())
+                if (body.velocity == Vector3.zero) continue;
+                // The body stops where it first starts to touch a solid collider on its way.
+                var move = body.velocity * dt;
+                var contacts = new List<(float t, Collider c, Collider other)>();
+                foreach (var (c, b) in boxes)
+                foreach (var (other, ob) in solids)
+                    if (!ob.Intersects(b) && Slab(new Ray(b.center, move), new Bounds(ob.center, ob.size + b.size), out var t, out _) && t <= move.magnitude)
+                        contacts.Add((t, c, other));
+                if (contacts.Count == 0)
                 {
-                    var v = body.velocity;
-                    body.velocity = Vector3.zero;
+                    body.transform.position += move;
+                    continue;
+                }
+
+                var first = contacts.Min(x => x.t);
+                body.transform.position += move.normalized * first;
+                var v = body.velocity;
+                body.velocity = Vector3.zero;
+                foreach (var (_, c, other) in contacts.Where(x => x.t <= first + 1e-4f && x.c != null))
+                {
                     Message(c, "OnCollisionEnter", new Collision {collider = other, relativeVelocity = v});
                     Message(other, "OnCollisionEnter", new Collision {collider = c, relativeVelocity = -v});
                 }
