@@ -179,15 +179,8 @@ public static partial class Scenes
     static void Props()
     {
         Add<Rigidbody>(Box("Crate", null, SpawnAreas[0] + new Vector3(0, 0.5f, 8), Vector3.one));
-        var explosion = Prefab(() =>
-        {
-            var e = Obj("Explosion");
-            Add<ParticleSystem>(e);
-            Audio(e, Clip("Explosion", 2)).playOnAwake = true;
-            return e;
-        });
         Add<TacticalAI.ExplosiveBarrelScript>(Box("Barrel", null, SpawnAreas[0] + new Vector3(6, 0.6f, 8), new Vector3(0.8f, 1.2f, 0.8f)),
-            b => b.explosion = explosion);
+            b => b.explosion = Prefabs.Explosion());
         var river = Box("River", null, new Vector3(0, -0.2f, 0), new Vector3(200, 0.6f, 10), LayerMask.NameToLayer("Water"));
         river.tag = "Water";
         river.GetComponent<BoxCollider>().isTrigger = true;

@@ -125,6 +125,15 @@ public static class Prefabs
         });
     }
 
+    /// Particles and the explosion sound, as a barrel, grenade or mortar shell leaves them.
+    public static GameObject Explosion() => Prefab(() =>
+    {
+        var e = Obj("Explosion");
+        Add<ParticleSystem>(e);
+        Audio(e, Clip("Explosion", 2)).playOnAwake = true;
+        return e;
+    });
+
     static GameObject Effect(string name) => Prefab(() =>
     {
         var e = Obj(name);
@@ -191,6 +200,11 @@ public static class Prefabs
         {
             var s = Obj("MortarShell");
             Add<SphereCollider>(s, c => c.radius = 0.1f);
+            Add<grenade>(s, g =>
+            {
+                g.explodeOnImpact = true;
+                g.explosion = Explosion();
+            });
             return Add<Rigidbody>(s);
         });
         Add<MortarAction>(mortar, m =>
@@ -274,6 +288,7 @@ public static class Prefabs
             var g = Obj("Grenade");
             Add<SphereCollider>(g, c => c.radius = 0.1f);
             Add<Rigidbody>(g);
+            Add<grenade>(g, e => e.explosion = Explosion());
             return g;
         });
         var thrower = Obj("GrenadeThrower", camObj.transform, false);

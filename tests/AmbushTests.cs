@@ -71,8 +71,14 @@ public class AmbushTests : HostTest
         Assert.Contains("sound MG42: ChargingHandle", Log.ToString());
         Assert.Contains("animator Loader: isFiring = True", Log.ToString());
         Assert.NotEqual(Vector2.zero, Obj("MG42/AmmoBelt").GetComponent<Renderer>().material.GetTextureOffset("_MainTex"));
-        Assert.NotNull(Obj("MortarShell(Clone)"));
-        Assert.Contains(Engine.SceneObjects(), g => g.name == "MortarShell(Clone)" && g.transform.position.y < 0.2f);
+        GameObject shell = null;
+        for (var i = 0; i < 500 && !shell; i++, Run("frames 5"))
+            shell = Engine.SceneObjects().FirstOrDefault(g => g.name == "MortarShell(Clone)" && g.transform.position.y > 20);
+        var soldier = Object.FindObjectsOfType<HealthScript>().First();
+        soldier.transform.position = new Vector3(shell.transform.position.x, 0, shell.transform.position.z);
+        Run("wait 7");
+        Assert.False(shell);
+        Assert.True(soldier.health <= 0);
 
         var gunner = Obj("Gunner");
         gunner.SendMessage("Damage", 2f);

@@ -126,7 +126,26 @@ public class CombatTests : HostTest
         Assert.Equal("0", Hud("Grenades"));
         Assert.Equal(3, Engine.SceneObjects().Count(g => g.name == "Grenade(Clone)"));
         Run("wait 2", "hold ThrowGrenade", "wait 2", "release ThrowGrenade");
-        Assert.Equal(3, Engine.SceneObjects().Count(g => g.name == "Grenade(Clone)"));
+        // The three have exploded by now; a fourth would still be on its fuse.
+        Assert.Null(Obj("Grenade(Clone)"));
+    }
+
+    [Fact]
+    public void AGrenadeExplodesAfterItsFuseAndKillsTheSoldierBesideIt()
+    {
+        Ready();
+        Run("wait 3", "press ThrowGrenade", "wait 1");
+        var enemy = Object.FindObjectsOfType<HealthScript>().First(h => h.GetComponent<TargetScript>().myTeamID == 1);
+        enemy.transform.position = Obj("Grenade(Clone)").transform.position + new Vector3(1, -0.1f, 0);
+        var points = int.Parse(Text("GameManager/GameStates/Points1"));
+        Run("wait 2.5");
+        Assert.Equal(100, enemy.health);
+        Run("wait 1");
+        Assert.True(enemy.health <= 0);
+        Assert.Equal((points - 1).ToString(), Text("GameManager/GameStates/Points1"));
+        Assert.NotNull(Obj("Explosion(Clone)"));
+        Assert.Null(Obj("Grenade(Clone)"));
+        Assert.Equal("100", Hud("Health"));
     }
 
     [Fact]

@@ -23,15 +23,19 @@ public class raycastfire : MonoBehaviour
         Shoot(transform.forward, Mathf.Min(range, meleerange));
     }
 
-    /// A hit box takes the damage; otherwise the hit object, or when nothing there receives it its root.
     void Shoot(Vector3 direction, float distance)
     {
         RaycastHit hit;
-        if (!Physics.Raycast(transform.position, direction, out hit, distance)) return;
-        var hitBox = hit.collider.GetComponent<TacticalAI.HitBox>();
+        if (Physics.Raycast(transform.position, direction, out hit, distance)) Hit(hit.collider, damage, direction * force, hit.point);
+    }
+
+    /// A hit box takes the damage; otherwise the hit object, or when nothing there receives it its root. The body there is pushed.
+    public static void Hit(Collider target, float damage, Vector3 push, Vector3 point)
+    {
+        var hitBox = target.GetComponent<TacticalAI.HitBox>();
         if (hitBox) hitBox.Damage(damage);
-        else if (!Engine.Send(hit.collider.gameObject, "Damage", damage))
-            hit.transform.root.gameObject.SendMessage("Damage", damage, SendMessageOptions.DontRequireReceiver);
-        if (hit.rigidbody) hit.rigidbody.AddForceAtPosition(direction * force, hit.point);
+        else if (!Engine.Send(target.gameObject, "Damage", damage))
+            target.transform.root.gameObject.SendMessage("Damage", damage, SendMessageOptions.DontRequireReceiver);
+        if (target.attachedRigidbody) target.attachedRigidbody.AddForceAtPosition(push, point);
     }
 }
