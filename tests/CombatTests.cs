@@ -156,14 +156,16 @@ public class CombatTests : HostTest
         Run("press Melee", "frames 1");
         Assert.True(Obj(Cam + "/MeleeWeapon").activeSelf);
         Assert.Equal(0, barrel.health);
-        Run("wait 1", "press Switch", "wait 1");
+        Rifle.currentammo = 17;
+        Run("wait 1", "press Reload", "frames 2", "press Switch", "wait 1");
+        Assert.True(Obj(Cam + "/Weapons/Kar98").activeSelf);
+        Run("wait 3", "press Switch", "wait 1");
         Assert.True(Obj(Cam + "/Weapons/Colt").activeSelf);
         Assert.False(Obj(Cam + "/Weapons/Kar98").activeSelf);
+        Assert.Equal("200", Hud("MaxAmmo"));
         Run("press Switch", "wait 1.5");
         Assert.True(Obj(Cam + "/Weapons/Kar98").activeSelf);
-        Rifle.currentammo = 10;
-        Run("press Reload", "frames 2", "press Switch", "wait 1");
-        Assert.True(Obj(Cam + "/Weapons/Kar98").activeSelf);
+        Assert.Equal(("20", "197"), (Hud("ClipAmmo"), Hud("MaxAmmo")));
     }
 
     [Fact]
@@ -182,6 +184,8 @@ public class CombatTests : HostTest
         InSight("Barrel", 3);
         Run("wait 1", "press Fire1", "wait 0.5");
         Assert.Equal(0, barrel.health);
+        Run("wait 1", "press Switch", "wait 1.5");
+        Assert.Equal(("20", "200"), (Hud("ClipAmmo"), Hud("MaxAmmo")));
     }
 
     [Fact]

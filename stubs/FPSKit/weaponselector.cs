@@ -13,7 +13,7 @@ public class weaponselector : MonoBehaviour
     public bool canswitch = true;
     public float switchtime = 0.5f;
     private int _current = -1;
-    private int _reserve;
+    private readonly int[] _reserve = new int[18];
 
     /// Shows the primary weapon (or else the first owned one) once the loadout is known.
     void Update()
@@ -61,14 +61,15 @@ public class weaponselector : MonoBehaviour
         canswitch = true;
     }
 
+    /// The reserve belongs to the weapon that is current when it is handed over.
     public void InitCurrentWeaponAmmo(int ammo)
     {
-        _reserve = ammo;
+        _reserve[_current] = ammo;
     }
 
     public void UpdateCurrentWeaponAmmo(int ammo)
     {
-        _reserve = ammo;
+        _reserve[_current] = ammo;
     }
 
     public void showAIM(bool show)
@@ -81,8 +82,9 @@ public class weaponselector : MonoBehaviour
     {
         var gui = GameManagerScript.GetGUIManager();
         if (!gui) return;
-        foreach (var t in gui.maxAmmoText) t.SetText(_reserve < 0 ? "-" : _reserve.ToString());
-        foreach (var t in gui.clipAmmoText) t.SetText(_reserve < 0 ? "-" : currentammo.ToString());
+        var reserve = _current < 0 ? 0 : _reserve[_current];
+        foreach (var t in gui.maxAmmoText) t.SetText(reserve < 0 ? "-" : reserve.ToString());
+        foreach (var t in gui.clipAmmoText) t.SetText(reserve < 0 ? "-" : currentammo.ToString());
         foreach (var t in gui.grenadeText) t.SetText(grenade.ToString());
     }
 }
