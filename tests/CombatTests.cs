@@ -213,4 +213,16 @@ public class CombatTests : HostTest
         Assert.True(Obj(Cam + "/Weapons/Kar98").activeSelf);
         Assert.Equal("100", Hud("Health"));
     }
+
+    [Fact]
+    public void TheDeathCameraEndsWithTheBattleItBelongsTo()
+    {
+        Ready();
+        Run("send GameManager KillPlayer", "send GameManager MainMenu", "frames 2", "press Space", "wait 1.3",
+            "send MenuManager SetLevelId 2", "send MenuManager LoadLevel", "wait 5");
+        Assert.Equal("Map2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(Obj("GameManager/CircleTransition").activeSelf);
+        Assert.False(Obj("GameManager/RespawnMessage").activeSelf);
+        Assert.DoesNotContain("NullReferenceException", Log.ToString());
+    }
 }

@@ -40,6 +40,7 @@ public class MenuTests : HostTest
     public void SettingsChangeLabelsStoredValuesAndTakeEffect()
     {
         ToMenu();
+        Assert.Equal("1920 x 1080 (60hz)", Text("Canvas/Settings/ResolutionDropdown/Caption"));
         Run("send MenuManager SetGraphicLevel 2", "send MenuManager SetWindowMode 0", "send MenuManager SetResolution 9",
             "slider Canvas/Settings/VolumeSlider 40", "send MenuManager VolumeChanged",
             "slider Canvas/Settings/MusicVolumeSlider 50", "send MenuManager MusicVolumeChanged",

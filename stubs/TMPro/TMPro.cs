@@ -55,6 +55,7 @@ namespace TMPro
         public void AddOptions(List<string> texts)
         {
             foreach (var t in texts) options.Add(new OptionData(t));
+            RefreshShownValue();
         }
 
         public void RefreshShownValue()

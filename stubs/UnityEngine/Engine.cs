@@ -146,7 +146,7 @@ namespace UnityEngine
         internal static void RefreshTree(GameObject go)
         {
             if (building || go.isAsset) return;
-            foreach (var g in go.transform.Descendants(true).ToList())
+            foreach (var g in go.T.Descendants(true).ToList())
             foreach (var c in g.components.ToList())
                 Refresh(c);
         }
@@ -379,8 +379,8 @@ namespace UnityEngine
                     Objects.Remove(g);
                 }
 
-                go.transform.parentT?.children.Remove(go.transform);
-                go.transform.parentT = null;
+                go.T.parentT?.children.Remove(go.T);
+                go.T.parentT = null;
             }
             else if (obj is Transform t)
             {

@@ -37,6 +37,15 @@ namespace UnityEngine
             return ReferenceEquals(o, null) || o.destroyed;
         }
 
+        /// A script that reaches through a destroyed object gets Unity's MissingReferenceException.
+        internal T Alive<T>(T value)
+        {
+            if (destroyed)
+                throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it. " +
+                                                    "Your script should either check if it is null or you should not destroy the object.");
+            return value;
+        }
+
         public static bool operator ==(Object a, Object b)
         {
             bool an = IsNull(a), bn = IsNull(b);
@@ -126,8 +135,8 @@ namespace UnityEngine
         internal GameObject owner;
         internal bool awoken, started, enabledState;
 
-        public GameObject gameObject => owner;
-        public Transform transform => owner.transform;
+        public GameObject gameObject => Alive(owner);
+        public Transform transform => Alive(owner.T);
 
         public string tag
         {
@@ -233,7 +242,8 @@ namespace UnityEngine
             foreach (var type in types) AddComponent(type);
         }
 
-        public Transform transform => (Transform) components[0];
+        public Transform transform => Alive(T);
+        internal Transform T => (Transform) components[0];
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfState;
         public bool activeInHierarchy => !isAsset && !destroyed && ActiveChain;
@@ -365,6 +375,13 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+        }
+    }
+
+    public class MissingReferenceException : SystemException
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
         }
     }
 

@@ -81,7 +81,7 @@ namespace UnityEngine
 
         internal IEnumerable<GameObject> Descendants(bool self)
         {
-            if (self) yield return gameObject;
+            if (self) yield return owner;
             foreach (var c in new List<Transform>(children))
             foreach (var g in c.Descendants(true))
                 yield return g;
