@@ -244,7 +244,7 @@ namespace UnityEngine
 
         public Transform transform => Alive(T);
         internal Transform T => (Transform) components[0];
-        public GameObject gameObject => this;
+        public GameObject gameObject => Alive(this);
         public bool activeSelf => activeSelfState;
         public bool activeInHierarchy => !isAsset && !destroyed && ActiveChain;
         internal bool ActiveChain => activeSelfState && (transform.parent == null || transform.parent.gameObject.ActiveChain);
