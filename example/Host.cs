@@ -169,6 +169,7 @@ public class Host
             var word = string.Join(" ", w.Skip(3));
             if (int.TryParse(word, out var i)) arg = i;
             else if (float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out var f)) arg = f;
+            else if (bool.TryParse(word, out var b)) arg = b;
             else arg = (object) Lookup(word) ?? word;
         }
 

@@ -175,13 +175,13 @@ public static partial class Scenes
         }
     }
 
-    /// A loose crate, an explosive barrel and the river, near the first spawn area.
+    /// A loose crate and an explosive barrel near the first spawn area; the river along the west edge, beside the paths.
     static void Props()
     {
         Add<Rigidbody>(Box("Crate", null, SpawnAreas[0] + new Vector3(0, 0.5f, 8), Vector3.one));
         Add<TacticalAI.ExplosiveBarrelScript>(Box("Barrel", null, SpawnAreas[0] + new Vector3(6, 0.6f, 8), new Vector3(0.8f, 1.2f, 0.8f)),
             b => b.explosion = Prefabs.Explosion());
-        var river = Box("River", null, new Vector3(0, -0.2f, 0), new Vector3(200, 0.6f, 10), LayerMask.NameToLayer("Water"));
+        var river = Box("River", null, new Vector3(-90, -0.2f, 0), new Vector3(10, 0.6f, 100), LayerMask.NameToLayer("Water"));
         river.tag = "Water";
         river.GetComponent<BoxCollider>().isTrigger = true;
         Add<WaterScript>(river);

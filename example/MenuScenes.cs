@@ -154,7 +154,6 @@ public static partial class Scenes
             l.loadingText = LoadingText(loading.transform);
             l.loadingImage = bar;
             l.splashScreen = result;
-            l.isOpeningScene = true;
         });
     }
 }

@@ -38,7 +38,10 @@ public class AmbushTests : HostTest
         Object.Destroy(Obj("MG42"));
         Object.Destroy(Obj("Mortar"));
         var player = State.Playercontroller.transform;
-        player.position = Obj("FlagA").transform.position + new Vector3(3, 0, 0);
+        var toFlag = Obj("FlagA").transform.position - player.position;
+        var turn = Mathf.DeltaAngle(player.eulerAngles.y, Mathf.Atan2(toFlag.x, toFlag.z) * Mathf.Rad2Deg);
+        Run(System.FormattableString.Invariant($"axis Mouse X {turn / 30}"), "frames 10", "axis Mouse X 0", "wait 0.5", "hold Run", "axis Vertical 1",
+            System.FormattableString.Invariant($"wait {(toFlag.magnitude - 9) / 7}"), "axis Vertical 0", "release Run");
         Run("wait 1.1");
         Assert.True(Obj("GameManager/CaptureFlag").activeSelf);
         Run("wait 20");
@@ -52,7 +55,7 @@ public class AmbushTests : HostTest
         Run("wait 42");
         Assert.True(Obj("GameManager/VictoryStuff").activeSelf);
         Assert.Equal(6, PlayerPrefs.GetInt("AMBUSH_MAP_INDEX"));
-        Run("wait 3", "press Space", "wait 2");
+        Run("wait 3", "scene MainMenu", "wait 0.1");
         Assert.Equal(6, Enumerable.Range(1, 20).Count(i => Obj("Canvas/Ambush/AmbushMap" + i).activeSelf));
     }
 

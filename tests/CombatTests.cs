@@ -194,12 +194,12 @@ public class CombatTests : HostTest
         Ready();
         Player.Damage(30);
         Assert.Equal("70", Hud("Health"));
-        var at = Player.transform.position;
-        Player.transform.position = new Vector3(at.x, 0, 0);
+        var river = Obj("River").transform.position;
+        Player.transform.position = new Vector3(river.x, 0, river.z);
         Run("trace on", "frames 2");
         Assert.Null(Obj("Player(Clone)"));
         var body = Obj("DeadPlayerGermany(Clone)");
-        Assert.InRange(Vector3.Distance(new Vector3(at.x, 0, 0), body.transform.position), 0, 0.01f);
+        Assert.InRange(Vector3.Distance(new Vector3(river.x, 0, river.z), body.transform.position), 0, 0.01f);
         Assert.Contains("sound DeadPlayerGermany(Clone): MaleDeath1 (one shot)", Log.ToString());
         Assert.Equal("17", Text("GameManager/GameStates/Points0"));
         Run("wait 4.1");

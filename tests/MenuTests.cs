@@ -119,9 +119,9 @@ public class MenuTests : HostTest
     [InlineData(0, 0, 0, 0, "LoseStuff", null)]
     [InlineData(1, 0, 60, 40, "ZombieScores", 60)]
     [InlineData(1, 0, 30, 40, "ZombieScores", 40)]
-    public void MatchOverShowsTheResultKeepsTheHighScoreAndGoesBackOnAnyKey(int mode, int won, int kills, int high, string panel, int? stored)
+    public void MatchOverShowsTheResultKeepsTheHighScoreAndGoesOnToTheBattleOnAnyKey(int mode, int won, int kills, int high, string panel, int? stored)
     {
-        Start(("GameMode", mode), ("WON_LAST_BATTLE", won), ("ZKillS", kills), ("ZHighS", high));
+        Start(("GameMode", mode), ("WON_LAST_BATTLE", won), ("ZKillS", kills), ("ZHighS", high), ("SCENE_INDEX", 3));
         Run("scene MatchOverScene", "trace on", "wait 0.5");
         foreach (var p in new[] {"WinStuff", "LoseStuff", "ZombieScores"}) Assert.Equal(p == panel, Obj("Canvas/Result/" + p).activeSelf);
         if (stored.HasValue)
@@ -134,7 +134,7 @@ public class MenuTests : HostTest
         Assert.True(music.isPlaying);
         Assert.Equal(won == 1 ? "Victory1" : "Defeat1", music.clip.name);
         Run("press Space", "wait 3");
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal("Map3", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
@@ -145,7 +145,8 @@ public class MenuTests : HostTest
             SteamUserStats.Achievements.OrderBy(a => a, System.StringComparer.Ordinal));
         Assert.Equal(2, SteamLeaderboardsUI.Boards["Zombie Wave"]);
         Assert.Equal(499, SteamLeaderboardsUI.Boards["Total Team-Kills"]);
-        Run("send MenuManager ShowLeaderBoard Battle Victories", "send MenuManager RankingClick", "send MenuManager CreditsClick");
+        Run("send MenuManager ShowLeaderBoard Battle Victories", "send MenuManager RankingClick", "send MenuManager ShowLeaderBoard false",
+            "send MenuManager CreditsClick");
         Assert.Contains("Steam: achievement unlocked Credits", Log.ToString());
         Assert.StartsWith("1. ", Text("Canvas/Ranking/Leaderboard/Entry1"));
         Assert.Equal(System.Environment.UserName, Text("Canvas/Main/PlayerName"));
