@@ -131,14 +131,21 @@ public class CombatTests : HostTest
     }
 
     [Fact]
-    public void AGrenadeExplodesAfterItsFuseAndKillsTheSoldierBesideIt()
+    public void AGrenadeThrownAtASoldierLandsBesideHimAndKillsHimAfterItsFuse()
     {
         Ready();
-        Run("wait 3", "press ThrowGrenade", "wait 1");
+        Run("wait 3");
         var enemy = Object.FindObjectsOfType<HealthScript>().First(h => h.GetComponent<TargetScript>().myTeamID == 1);
-        enemy.transform.position = Obj("Grenade(Clone)").transform.position + new Vector3(1, -0.1f, 0);
+        var body = Player.transform;
+        var to = enemy.transform.position - body.position;
+        var turn = Mathf.DeltaAngle(body.eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
+        Run(System.FormattableString.Invariant($"axis Mouse X {turn / 30}"), "frames 10", "axis Mouse X 0", "frames 10", "hold Run", "axis Vertical 1",
+            System.FormattableString.Invariant($"wait {(to.magnitude - 8) / 7}"), "axis Vertical 0", "release Run", "axis Mouse Y -0.21", "frames 10", "axis Mouse Y 0", "frames 10");
         var points = int.Parse(Text("GameManager/GameStates/Points1"));
+        Run("press ThrowGrenade", "wait 1");
+        var landed = Obj("Grenade(Clone)").transform.position;
         Run("wait 2.5");
+        Assert.Equal(landed, Obj("Grenade(Clone)").transform.position);
         Assert.Equal(100, enemy.health);
         Run("wait 1");
         Assert.True(enemy.health <= 0);

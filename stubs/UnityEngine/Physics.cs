@@ -324,16 +324,19 @@ namespace UnityEngine
                 // A body with no collider of its own is a point at its position.
                 if (boxes.Count == 0) boxes.Add((null, new Bounds(body.transform.position, Vector3.zero)));
                 var solids = all.Where(x => !x.c.isTrigger && !own.Contains(x.c)).ToList();
+                var falling = body.velocity.y < 0;
                 if (body.useGravity) body.velocity += gravity * dt;
-                // A solid right below the body holds it up.
-                if (body.velocity.y < 0 && boxes.Any(o => solids.Any(s => s.b.max.y <= o.b.center.y &&
-                                                                         s.b.Intersects(new Bounds(o.b.center + Vector3.down * 0.01f, o.b.size)))))
+                // A solid right below the body holds it up, and a body that was falling has landed on it.
+                var contacts = (from o in boxes from s in solids
+                    where s.b.max.y <= o.b.center.y && s.b.Intersects(new Bounds(o.b.center + Vector3.down * 0.01f, o.b.size))
+                    select (t: 0f, c: o.c, other: s.c)).ToList();
+                if (body.velocity.y < 0 && contacts.Count > 0)
                     body.velocity.y = 0;
+                if (!falling) contacts.Clear();
                 body.velocity *= Mathf.Max(0, 1 - body.drag * dt);
-                if (body.velocity == Vector3.zero) continue;
+                if (body.velocity == Vector3.zero && contacts.Count == 0) continue;
                 // The body stops where it first starts to touch a solid collider on its way.
                 var move = body.velocity * dt;
-                var contacts = new List<(float t, Collider c, Collider other)>();
                 foreach (var (c, b) in boxes)
                 foreach (var (other, ob) in solids)
                     if (!ob.Intersects(b) && Slab(new Ray(b.center, move), new Bounds(ob.center, ob.size + b.size), out var t, out _) && t <= move.magnitude)
