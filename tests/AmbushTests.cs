@@ -118,6 +118,18 @@ public class AmbushTests : HostTest
         pool.GetPoolObject(bullet, crate.transform.position + new Vector3(0, 0, -20), Quaternion.identity);
         Run("wait 0.2");
         Assert.True(crate.velocity.z > 0);
+
+        // A bullet taken again from the pool flies a whole life of its own, at its own speed.
+        Run("wait 0.5");
+        var again = pool.GetPoolObject(bullet, new Vector3(0, 50, 0), Quaternion.identity);
+        Run("wait 2.5");
+        Assert.True(again.activeSelf);
+        Run("wait 0.6");
+        Assert.False(again.activeSelf);
+        Assert.Same(again, pool.GetPoolObject(bullet, new Vector3(0, 50, 0), Quaternion.identity));
+        var z = again.transform.position.z;
+        Run("frames 1");
+        Assert.Equal(20, again.transform.position.z - z, 1);
     }
 
     [Fact]

@@ -128,6 +128,10 @@ public class CommanderTests : HostTest
         Run("wait 8");
         Assert.Equal(8, Object.FindObjectsOfType<GermanMG42_Control>().Length + Object.FindObjectsOfType<MortarAction>().Length);
         Assert.Equal(4, ControllerScript.currentController.GetCurrentTargetsWithIDs(new[] {1}).Count(t => t.transform.name == "Hips"));
+        // An enemy soldier stands 10 m in front of one of the player's machine guns.
+        var gun = Object.FindObjectsOfType<GermanMG42_Control>().OrderBy(g => Vector3.Distance(g.transform.position, Restricted.center)).Last().transform;
+        var enemy = Object.FindObjectsOfType<HealthScript>().First(h => h.GetComponent<TargetScript>().myTeamID == 1);
+        enemy.transform.position = gun.position + gun.forward * 10;
         Run("wait 60");
         var points = int.Parse(Text("GameManager/GameStates/Points0")) + int.Parse(Text("GameManager/GameStates/Points1"));
         Assert.True(points < 200, Log.ToString().Split('\n').Last());

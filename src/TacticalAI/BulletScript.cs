@@ -59,11 +59,17 @@ namespace TacticalAI {
             // last disabled.
             GetComponent<TrailRenderer>().Clear();
             // Coroutines are started again on each enable, because a pooled bullet is reused many
-            // times.
-            Timing.RunCoroutine(SetTimeToDisable(maxLifeTime));
-            Timing.RunCoroutine(_UpdateRaycast());
-            Timing.RunCoroutine(_UpdateMove());
+            // times; OnDisable ends them, so none outlives the flight it was started for.
+            Timing.RunCoroutine(SetTimeToDisable(maxLifeTime), FlightTag);
+            Timing.RunCoroutine(_UpdateRaycast(), FlightTag);
+            Timing.RunCoroutine(_UpdateMove(), FlightTag);
         }
+
+        private void OnDisable() {
+            Timing.KillCoroutines(FlightTag);
+        }
+
+        private string FlightTag => "Bullet" + GetInstanceID();
 
         private IEnumerator<float> SetTimeToDisable(float time) {
             yield return Timing.WaitForSeconds(time);
@@ -120,7 +126,7 @@ namespace TacticalAI {
                 hit.rigidbody.AddForceAtPosition(myTransform.forward * bulletForce, hit.point, ForceMode.Impulse);
             }
 
-            Timing.RunCoroutine(SetTimeToDisable(timeToDestroyAfterHitting));
+            Timing.RunCoroutine(SetTimeToDisable(timeToDestroyAfterHitting), FlightTag);
         }
 
         private void CreateHitEffect(GameObject hitEffect, RaycastHit hit, bool setAsParent = false) {
@@ -183,7 +189,7 @@ namespace TacticalAI {
                         // The bullet snaps to the hit point and stops moving there.
                         myTransform.position = hit.point;
                         canMove = false;
-                        Timing.RunCoroutine(ApplyDamage());
+                        Timing.RunCoroutine(ApplyDamage(), FlightTag);
                         yield break;
                     }
                 }
