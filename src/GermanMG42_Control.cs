@@ -138,7 +138,7 @@ public class GermanMG42_Control : MonoBehaviour {
 		if (currentTargetsFromTeam.Length == 0) {
 
 			//cannot find a target
-			this.target = this.myAmmoBelt.gunBarrel;
+			this.target = null;
 
 			//done
 			return;
@@ -232,8 +232,17 @@ public class GermanMG42_Control : MonoBehaviour {
 			//wait
 			yield return Timing.WaitForSeconds (seconds);
 
+			//the crew died meanwhile
+			if (!this) {
+
+				yield break;
+			}
+
 			//stop
-			this.CeaseFire ();
+			if (this.isFiring) {
+
+				this.CeaseFire ();
+			}
 
 			//out of ammo?
 			if (this.ammoSeconds >= 15) {

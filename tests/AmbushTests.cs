@@ -60,10 +60,20 @@ public class AmbushTests : HostTest
     }
 
     [Fact]
+    public void WithNoTargetTheMachineGunHoldsFire()
+    {
+        Start(("GameMode", 2), ("Defending", 1));
+        Run("scene 1", "wait 10", "trace on");
+        var heard = Log.ToString().Length;
+        Run("wait 20");
+        Assert.DoesNotContain("sound MG42", Log.ToString().Substring(heard));
+    }
+
+    [Fact]
     public void TheMachineGunAimsFiresPooledBulletsChargesAndStopsWithItsCrew()
     {
         Ambush(0);
-        Run("trace on", "wait 30");
+        Run("trace on", "wait 45");
         var barrel = Obj("MG42/AmmoBelt/Barrel").transform;
         var yaw = Mathf.DeltaAngle(Obj("MG42").transform.eulerAngles.y, barrel.eulerAngles.y);
         Assert.InRange(yaw, -35.1f, 35.1f);
@@ -76,13 +86,15 @@ public class AmbushTests : HostTest
         Assert.NotEqual(Vector2.zero, Obj("MG42/AmmoBelt").GetComponent<Renderer>().material.GetTextureOffset("_MainTex"));
         GameObject shell = null;
         for (var i = 0; i < 500 && !shell; i++, Run("frames 5"))
-            shell = Engine.SceneObjects().FirstOrDefault(g => g.name == "MortarShell(Clone)" && g.transform.position.y > 20);
+            shell = Engine.SceneObjects().FirstOrDefault(g => g.name == "MortarShell(Clone)" && g.transform.position.y > 100);
         var soldier = Object.FindObjectsOfType<HealthScript>().First();
         soldier.transform.position = new Vector3(shell.transform.position.x, 0, shell.transform.position.z);
         Run("wait 7");
         Assert.False(shell);
         Assert.True(soldier.health <= 0);
 
+        var sound = Obj("MG42").GetComponent<AudioSource>();
+        while (sound.clip.name != "MG42Loop") Run("frames 1");
         var gunner = Obj("Gunner");
         gunner.SendMessage("Damage", 2f);
         Assert.False(gunner.GetComponent<Animator>().enabled);
@@ -92,6 +104,9 @@ public class AmbushTests : HostTest
         Obj("Loader").SendMessage("Damage", 1f);
         Run("frames 1");
         Assert.Null(Obj("MG42").GetComponent<GermanMG42_Control>());
+        var heard = Log.ToString().Length;
+        Run("wait 10");
+        Assert.DoesNotContain("sound MG42", Log.ToString().Substring(heard));
     }
 
     [Fact]
