@@ -289,6 +289,7 @@ public class Kar98 : MonoBehaviour
             cameracontroller.dorecoil(recoil);
             Timing.RunCoroutine(flashthemuzzle().CancelWith(gameObject));
             weaponfirer.currentmuzzle = muzzle;
+            weaponfirer.inaccuracy = inaccuracy;
             weaponfirer.fire();
 
             Timing.RunCoroutine(setFire().CancelWith(gameObject));
@@ -353,9 +354,9 @@ public class Kar98 : MonoBehaviour
             myAudioSource.clip = toReloadSound;
             myAudioSource.Play();
             yield return Timing.WaitForSeconds(myanimation[toReloadAnim.name].length);
-            // Stops one short of full so the last round uses its own clip. Example: clipSize 20
-            // with 5 loaded gives 14 single inserts plus the last.
-            while (currentammo != clipSize - 1)
+            // Stops one short of full, or of the reserve, so the last round uses its own clip.
+            // Example: clipSize 20 with 5 loaded gives 14 single inserts plus the last.
+            while (currentammo != clipSize - 1 && ammo > 1)
             {
                 myanimation.Play(reloadOnceAnim.name);
                 myAudioSource.clip = reloadOnceSound;

@@ -9,6 +9,7 @@ public class CombatTests : HostTest
     private static playercontroller Player => GameManagerScript.GetGameStateManager().Playercontroller;
     private static Kar98 Rifle => Obj(Cam + "/Weapons/Kar98").GetComponent<Kar98>();
     private static string Hud(string name) => Text("GameManager/PlayerStates/" + name + "0");
+    private static raycastfire Firer => Obj(Cam + "/RayFirer").GetComponent<raycastfire>();
 
     /// Spawned with the Kar98 and the Colt, the ready animation over, one soldier a side.
     private void Ready(params (string key, object value)[] prefs)
@@ -55,7 +56,7 @@ public class CombatTests : HostTest
         Run("wait 4");
         var enemy = Object.FindObjectsOfType<HealthScript>().First(h => h.GetComponent<TargetScript>().myTeamID == 1);
         enemy.transform.position = Obj(Cam).transform.position + Obj(Cam).transform.forward * 10 - Vector3.up;
-        Obj(Cam + "/RayFirer").GetComponent<raycastfire>().inaccuracy = 0;
+        Rifle.spreadNormal = 0;
         Run("trace on", "press Fire1");
         Assert.Equal(19, Rifle.currentammo);
         Assert.True(Obj(Cam + "/Weapons/Kar98/muzzle").activeSelf);
@@ -85,14 +86,19 @@ public class CombatTests : HostTest
         Assert.Equal(45, Obj(Cam).GetComponent<Camera>().fieldOfView, 0);
         Assert.Equal(Rifle.spreadAim, Rifle.inaccuracy);
         Assert.False(Obj("GameManager/PlayerStates/AIM").activeSelf);
+        Run("press Fire1");
+        Assert.Equal(Rifle.spreadAim, Firer.inaccuracy);
         Run("release Aim", "wait 3");
         Assert.Equal(65, Obj(Cam).GetComponent<Camera>().fieldOfView, 0);
+        Run("press Fire1");
+        Assert.Equal(Rifle.spreadNormal, Firer.inaccuracy);
     }
 
     [Theory]
     [InlineData(5, 200, 20, 185)]
     [InlineData(0, 50, 20, 30)]
     [InlineData(0, 8, 8, 0)]
+    [InlineData(5, 3, 8, 0)]
     public void ReloadTopsUpRoundByRoundOrLoadsAFullClip(int loaded, int reserve, int after, int left)
     {
         Ready();
