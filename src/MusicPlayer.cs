@@ -46,7 +46,7 @@ public class MusicPlayer : MonoBehaviour
 
             if (SceneManager.GetActiveScene().name.Equals("MatchOverScene"))
             {
-                StopCoroutine(PlayMusic());
+                StopAllCoroutines();
                 Setup();
                 _currentAudioIndex = 0;
                 if (PlayerPrefs.GetInt("WON_LAST_BATTLE", 0) == 1)
@@ -58,7 +58,15 @@ public class MusicPlayer : MonoBehaviour
                     _audioSources[0].clip = defeatMusicTracks[Random.Range(0, defeatMusicTracks.Length)];
                 }
 
-                _audioSources[0].Play();
+                // PlayMusic plays the chosen track, and the playlist goes on once it has ended.
+                if (musicTracks.Length > 1)
+                {
+                    StartCoroutine(PlayMusic());
+                }
+                else
+                {
+                    _audioSources[0].Play();
+                }
             }
             else
             {

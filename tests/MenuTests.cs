@@ -155,7 +155,7 @@ public class MenuTests : HostTest
     [Fact]
     public void MusicPlaysAcrossScenesQuieterWhileLoadingAndCrossfadesAtTheEnd()
     {
-        Start(("MUSIC_VOLUME", 0.8f));
+        Start(("MUSIC_VOLUME", 0.8f), ("WON_LAST_BATTLE", 1));
         Run("press Space", "wait 2");
         var sources = Obj("MusicPlayer").GetComponents<AudioSource>();
         Assert.True(sources[0].isPlaying);
@@ -167,5 +167,10 @@ public class MenuTests : HostTest
         Run("wait 130");
         Assert.True(sources[1].isPlaying);
         Assert.NotEqual(sources[0].clip, sources[1].clip);
+        // The playlist would switch tracks 20 s into the victory track: it waits for its end.
+        Run("wait 60", "scene MatchOverScene", "wait 25");
+        Assert.Equal(("Victory1", true, false), (sources[0].clip.name, sources[0].isPlaying, sources[1].isPlaying));
+        Run("wait 6");
+        Assert.True(sources[1].isPlaying);
     }
 }

@@ -421,16 +421,16 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
         {
-            var r = new Routine {owner = owner, handle = new Coroutine {routine = e}};
+            var r = new Routine {owner = owner, handle = new Coroutine()};
             r.stack.Push(e);
             Routines.Add(r);
             Advance(r);
             return r.handle;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, object which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var r in Routines.Where(r => r.owner == owner && (which == null || which == r.handle || which == r.handle.routine)).ToList())
+            foreach (var r in Routines.Where(r => r.owner == owner).ToList())
             {
                 r.handle.done = true;
                 Routines.Remove(r);
@@ -511,7 +511,6 @@ namespace UnityEngine
 
     public class Coroutine
     {
-        internal IEnumerator routine;
         internal bool done;
     }
 
