@@ -51,7 +51,7 @@ public class ZombieScript : MonoBehaviour
       smr.material.color = new Color(c.r + Random.Range(-0.1f, 0.1f), c.g, c.b + Random.Range(-0.1f, 0.1f), c.a);
     }
 
-    if (players == null)
+    if (players == null || players.Length == 0)
       UpdatePlayerList();
 
     if (players == null || players.Length == 0)
@@ -216,9 +216,11 @@ public class ZombieScript : MonoBehaviour
       yield return 0f;
     }
 
-    // Reached once health is 0 or less; the object is removed after this delay even if KillZombie
-    // started a crawler.
+    // Reached once health is 0 or less; the object is removed after this delay unless KillZombie
+    // started a crawler, whose own loop removes it once it dies.
     KillZombie();
+    if (this.enabled)
+      yield break;
 
     yield return Timing.WaitForSeconds(HelperFunctions.timeUntilDestroyBody / 2f);
     Destroy(this.gameObject);
@@ -246,8 +248,8 @@ public class ZombieScript : MonoBehaviour
       anim.SetInteger("DamageIndex", Random.Range(0, 2));
       anim.SetTrigger("Damage");
 
-      // Anything above run speed drops to 4.6; below 1.5 (standing) starts a run, while a
-      // crawler's 1.5 is kept.
+      // Anything above run speed drops to 4.6; below 1.5 (standing) starts a run, or a crawl for a
+      // crawler, while a crawler's 1.5 is kept.
       if(agent.speed >= 4.7f)
       {
         agent.speed = 4.6f;
@@ -256,8 +258,8 @@ public class ZombieScript : MonoBehaviour
 
       if (agent.speed < 1.5f)
       {
-        anim.SetInteger("SpeedIndex", 2);
-        agent.speed = 4.6f;
+        anim.SetInteger("SpeedIndex", this.isCrawler ? 1 : 2);
+        agent.speed = this.isCrawler ? 1.5f : 4.6f;
       }
     }
   }

@@ -118,6 +118,33 @@ public class ZombieTests : HostTest
     }
 
     [Fact]
+    public void AZombieThatCrawlsOnLivesUntilKilledAgainAndKeepsCrawlingWhenHit()
+    {
+        Horde(("ZOMBIE_TEAM_SPAWN", 0));
+        Run("wait 6");
+        ZombieScript crawler = null;
+        for (var i = 0; i < 40 && !crawler; i++)
+        {
+            var zombie = Zombies.First(z => z.enabled && Health(z) > 0 && z.GetComponent<NavMeshAgent>().hasPath);
+            zombie.Damage(10);
+            Run("wait 0.3");
+            if (zombie.GetComponent<Animator>().runtimeAnimatorController == zombie.crawlAnimator) crawler = zombie;
+        }
+
+        var kills = Text("GameManager/ZombieStates/KillCount");
+        Run("wait 16");
+        Assert.True(crawler);
+        var agent = crawler.GetComponent<NavMeshAgent>();
+        agent.speed = 0;
+        crawler.Damage(0.1f);
+        Assert.Equal((1.5f, 1), (agent.speed, crawler.GetComponent<Animator>().GetInteger("SpeedIndex")));
+        crawler.Damage(10);
+        Run("wait 0.5");
+        Assert.Equal(int.Parse(kills) + 1, int.Parse(Text("GameManager/ZombieStates/KillCount")));
+        Assert.False(crawler.enabled);
+    }
+
+    [Fact]
     public void AmmoBoxRearmsThePlayerAndReviveBoxTopsUpAllies()
     {
         Horde();
