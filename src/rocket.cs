@@ -10,8 +10,8 @@ public class rocket : MonoBehaviour {
 	}
 	
 
-	void Update () {
-	// Adds thrust along local forward every frame.
+	void FixedUpdate () {
+	// Adds thrust along local forward every physics step.
 	GetComponent<Rigidbody>().AddRelativeForce(0,0,speed);
 	}
 	void OnCollisionEnter () {

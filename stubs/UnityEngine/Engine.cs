@@ -207,10 +207,13 @@ namespace UnityEngine
             return !c.destroyed && c.awoken && c.IsEnabled && c.owner.activeInHierarchy;
         }
 
-        /// One frame: physics, Start, Update, coroutines, LateUpdate, end of frame, destroys, scene loads.
+        /// One frame: FixedUpdate, physics, Start, Update, coroutines, LateUpdate, end of frame, destroys, scene loads.
         public static void Step()
         {
             Time.Advance();
+            foreach (var c in Live.ToList())
+                if (c.started && Running(c))
+                    Call(c, "FixedUpdate");
             Physics.Step();
             var snapshot = Live.ToList();
             foreach (var c in snapshot)
