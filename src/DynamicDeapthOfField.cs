@@ -25,14 +25,15 @@ public class DynamicDeapthOfField : MonoBehaviour
         {
             RaycastHit hitInfo;
             // On a hit, the focus target becomes the hit distance. On a miss, it grows by 26.5%
-            // per frame until it reaches 100; for example, 80 becomes 101.2 and then stays there.
+            // per frame, from at least 1, until it reaches 100; for example, 80 becomes 101.2 and
+            // then stays there.
             if (Physics.Raycast(base.transform.position, base.transform.forward, out hitInfo, maxDistance, layerMask))
             {
                 hitDistance = Vector3.Distance(base.transform.position, hitInfo.point);
             }
             else if (hitDistance < maxDistance)
             {
-                hitDistance *= 1.265f;
+                hitDistance = Mathf.Max(hitDistance, 1f) * 1.265f;
             }
 
             float value = _depthOfField.focusDistance.value;

@@ -168,8 +168,8 @@ public class GUIManager : MonoBehaviour
         respawnMessage.SetActive(true);
 
         // Polled each frame. When time is scaled to 0 by pause, WaitForSeconds above stalls but
-        // this loop still runs frame by frame.
-        while (!Input.anyKeyDown)
+        // this loop still runs frame by frame. The pause key opens the pause menu only.
+        while (!Input.anyKeyDown || Input.GetButtonDown("Cancel"))
         {
             yield return Timing.WaitForOneFrame;
         }

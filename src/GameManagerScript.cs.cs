@@ -42,8 +42,7 @@ public class GameManagerScript : MonoBehaviour
         // missing.
         isDefending = PlayerPrefs.GetInt("Defending", 0) == 0;
 
-        // Commander mode skips this lookup, so GetPostProcessVolume keeps its earlier value, null
-        // on the first load.
+        // Commander mode skips this lookup, so GetPostProcessVolume gives null there.
         if (!isCommanderMode)
             postProcessVolume = HelperFunctions.FindDeepChild(transform, "DepthOfField")
                 .GetComponentInChildren<PostProcessVolume>();
@@ -69,6 +68,7 @@ public class GameManagerScript : MonoBehaviour
         _soundDistributor = null;
         _gameStates = null;
         _guiManager = null;
+        postProcessVolume = null;
     }
 
     public static PoolManager GetPoolManager()

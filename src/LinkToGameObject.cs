@@ -38,6 +38,10 @@ public class LinkToGameObject : MonoBehaviour
 
     public void RestoreProperties()
     {
+        // Nothing is restored before the capture.
+        if (mats == null)
+            return;
+
         linkedObject.transform.position = startingPos;
         RestoreRenderers();
     }

@@ -157,7 +157,7 @@ public class MortarAction : MonoBehaviour {
 		this.mortarBarrelEnd.GetComponent<ParticleSystem> ().Play ();
 
 		//deviation
-		this.shellVelocity += Random.Range (-this.velocitySlop, this.velocitySlop);
+		float velocity = this.shellVelocity + Random.Range (-this.velocitySlop, this.velocitySlop);
 
 		//aim off target
 		float azmuthSlop1 = Random.Range (-this.azmuthSlop, this.azmuthSlop);
@@ -176,7 +176,7 @@ public class MortarAction : MonoBehaviour {
 		Rigidbody mortarBulletObject = (Rigidbody)Instantiate (this.mortarPrefab, this.mortarBarrelEnd.position, slopRotation);
 
 		//add forces
-		mortarBulletObject.AddForce (this.mortarBarrelEnd.forward * Random.Range (this.shellVelocity *0.75f, this.shellVelocity * 1.15f));
+		mortarBulletObject.AddForce (this.mortarBarrelEnd.forward * Random.Range (velocity *0.75f, velocity * 1.15f));
 
 		//reset
 		this.mortarBarrelEnd.rotation = this.originalRotation;

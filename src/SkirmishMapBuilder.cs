@@ -112,7 +112,7 @@ public class SkirmishMapBuilder : MonoBehaviour
             // stay where they are.
             if (UnityEngine.AI.NavMesh.SamplePosition(spawn.transform.position, out nmHit, 10f, UnityEngine.AI.NavMesh.AllAreas))
             {
-                spawn.transform.position = nmHit.position + Vector3.one * 0.5f;
+                spawn.transform.position = nmHit.position + Vector3.up * 0.5f;
             }
         }
         splashScreen.SetActive(false);
