@@ -94,7 +94,7 @@ public class AmbushTests : HostTest
         Assert.True(soldier.health <= 0);
 
         var sound = Obj("MG42").GetComponent<AudioSource>();
-        while (sound.clip.name != "MG42Loop") Run("frames 1");
+        for (var i = 0; i < 1000 && sound.clip.name != "MG42Loop"; i++) Run("frames 1");
         var gunner = Obj("Gunner");
         gunner.SendMessage("Damage", 2f);
         Assert.False(gunner.GetComponent<Animator>().enabled);
