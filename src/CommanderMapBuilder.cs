@@ -70,7 +70,7 @@ public class CommanderMapBuilder : MonoBehaviour
     {
 		// Index 0 keeps the camera's scene culling mask so the "Map" button can toggle between it
 		// and everything (-1).
-		layerMasks = new LayerMask[2]
+		layerMasks = new LayerMask[]
 		{
 			Camera.main.cullingMask,
 			-1
@@ -80,15 +80,15 @@ public class CommanderMapBuilder : MonoBehaviour
 		// Map size step from prefs; each step adds 2 spawns, 2 heavy weapons, 5 max and 2 min
 		// obstacles per group, 5 ground scale and 21 camera size. For example, size 2 gives 10
 		// spawn areas and 8 heavy weapons.
-		int @int = PlayerPrefs.GetInt("COMMANDER_MODE_SIZE", 0);
-		_heavyWeapons += @int * 2;
-		_spawnAreas += @int * 2;
-		maxObjects[0] += @int * 5;
-		maxObjects[1] += @int * 5;
-		minObjects[0] += @int * 2;
-		minObjects[1] += @int * 2;
-		ground.transform.localScale += new Vector3(@int * 5, @int * 5, @int * 5);
-		Camera.main.orthographicSize += @int * 21;
+		int mapSize = PlayerPrefs.GetInt("COMMANDER_MODE_SIZE", 0);
+		_heavyWeapons += mapSize * 2;
+		_spawnAreas += mapSize * 2;
+		maxObjects[0] += mapSize * 5;
+		maxObjects[1] += mapSize * 5;
+		minObjects[0] += mapSize * 2;
+		minObjects[1] += mapSize * 2;
+		ground.transform.localScale += new Vector3(mapSize * 5, mapSize * 5, mapSize * 5);
+		Camera.main.orthographicSize += mapSize * 21;
 		// One quarter-turn is shared by enemy spawns, enemy heavies and the restriction indicator,
 		// so all of them land on the same side of the map.
 		rotationY = 90 * UnityEngine.Random.Range(0, 4);
@@ -111,29 +111,29 @@ public class CommanderMapBuilder : MonoBehaviour
 		{
 			// Child i of this object holds the prefab pool for obstacle group i; there must be at
 			// least two children, each with children.
-			Transform child = base.transform.GetChild(i);
+			Transform child = transform.GetChild(i);
 			objects[i] = new List<GameObject>();
 			// The integer Range excludes the maximum, so a group gets min to max-1 objects.
-			int num = UnityEngine.Random.Range(minObjects[i], maxObjects[i]);
-			for (int j = 0; j < num; j++)
+			int count = UnityEngine.Random.Range(minObjects[i], maxObjects[i]);
+			for (int j = 0; j < count; j++)
 			{
-				GameObject gameObject = child.GetChild(UnityEngine.Random.Range(0, child.childCount)).gameObject;
+				GameObject obstacle = child.GetChild(UnityEngine.Random.Range(0, child.childCount)).gameObject;
 				float x = UnityEngine.Random.Range(bounds.min.x + 3f, bounds.max.x - 3f);
 				// Each group and object starts higher by 25 units and 1 unit so the drops don't
 				// overlap; for example, group 1 object 3 starts 30 units above ground minimum plus
 				// 2.
-				float y = bounds.min.y + 2f + (float)(i * 25) + (float)j;
+				float y = bounds.min.y + 2f + i * 25 + j;
 				float z = UnityEngine.Random.Range(bounds.min.z + 3f, bounds.max.z - 3f);
 				Vector3 position = new Vector3(x, y, z);
-				gameObject = UnityEngine.Object.Instantiate(gameObject, position, gameObject.transform.rotation);
-				gameObject.transform.parent = parent;
+				obstacle = Instantiate(obstacle, position, obstacle.transform.rotation);
+				obstacle.transform.parent = parent;
 				// The product is 0 for the first object of each group and for all of group 0,
 				// which get mass 1; every other object gets mass 0.
-				gameObject.GetComponent<Rigidbody>().mass = 100 * j * i == 0 ? 1 : 0;
-				objects[i].Add(gameObject);
+				obstacle.GetComponent<Rigidbody>().mass = j * i == 0 ? 1 : 0;
+				objects[i].Add(obstacle);
 			}
 		}
-		Timing.RunCoroutine(FinishMap().CancelWith(base.gameObject));
+		Timing.RunCoroutine(FinishMap().CancelWith(gameObject));
 	}
 
 	private void Update()
@@ -142,12 +142,12 @@ public class CommanderMapBuilder : MonoBehaviour
 		{
 			return;
 		}
-		Transform transform = Camera.main.transform;
+		Transform cameraTransform = Camera.main.transform;
 		if (Input.GetMouseButton(2))
 		{
 			// Middle mouse drag orbits the camera around the world origin at 6 degrees per unit of
 			// mouse movement.
-			transform.RotateAround(Vector3.zero, Vector3.up, (Input.GetAxis("Mouse X") + Input.GetAxis("Mouse Y")) * 6f);
+			cameraTransform.RotateAround(Vector3.zero, Vector3.up, (Input.GetAxis("Mouse X") + Input.GetAxis("Mouse Y")) * 6f);
 		}
 		if (Math.Abs(Input.mouseScrollDelta.y) > 0.1)
 		{
@@ -176,20 +176,19 @@ public class CommanderMapBuilder : MonoBehaviour
 	{
 		// At a time scale of 10 this is about 2.5 real seconds of physics settling.
 		yield return Timing.WaitForSeconds(25f);
-		foreach (List<GameObject> @object in objects)
+		foreach (List<GameObject> group in objects)
 		{
-			foreach (GameObject item in @object)
+			foreach (GameObject item in group)
 			{
 				// Objects that fell more than 2 units below the ground are removed. The others are
 				// frozen and made non-convex before the NavMesh is baked.
 				if (item.transform.position.y < ground.transform.position.y - 2f)
 				{
-					UnityEngine.Object.Destroy(item);
+					Destroy(item);
 					continue;
 				}
 				item.GetComponent<Rigidbody>().isKinematic = true;
-				MeshCollider[] componentsInChildren = item.GetComponentsInChildren<MeshCollider>();
-				foreach (MeshCollider meshCollider in componentsInChildren)
+				foreach (MeshCollider meshCollider in item.GetComponentsInChildren<MeshCollider>())
 				{
 					meshCollider.convex = false;
 				}
@@ -208,41 +207,41 @@ public class CommanderMapBuilder : MonoBehaviour
 		yield return Timing.WaitForSeconds(3.45f);
 		GameObject rotationPoint = new GameObject("RotationPoint");
 		Bounds bounds = ground.bounds;
-		float max = bounds.max.z;
-		float min = bounds.min.z;
-		float max2 = bounds.max.x;
-		float min2 = bounds.min.x;
+		float maxZ = bounds.max.z;
+		float minZ = bounds.min.z;
+		float maxX = bounds.max.x;
+		float minX = bounds.min.x;
 		// Spawns are placed in the far third of the ground along z, 4 units in from the x edges,
 		// and then rotated by rotationY.
-		float thresholdZ = Mathf.Abs(max - min) / 3f;
+		float thresholdZ = Mathf.Abs(maxZ - minZ) / 3f;
 		for (int i = 0; i < _spawnAreas; i++)
         {
-			rotationPoint.transform.position = new Vector3(UnityEngine.Random.Range(min2 + 4f, max2 - 4f), 1f, UnityEngine.Random.Range(max - thresholdZ - 4f, max));
+			rotationPoint.transform.position = new Vector3(UnityEngine.Random.Range(minX + 4f, maxX - 4f), 1f, UnityEngine.Random.Range(maxZ - thresholdZ - 4f, maxZ));
 			rotationPoint.transform.RotateAround(Vector3.zero, Vector3.up, rotationY);
 			Vector3 position = rotationPoint.transform.position;
-			GameObject gameObject;
+			GameObject spawn;
 			// Drops a ray from 50 units above to place the spawn on the top surface. If nothing is
 			// hit, it keeps the unprojected point.
 			if (Physics.Raycast(new Vector3(position.x, position.y + 50f, position.z), Vector3.down, out var hitInfo))
 			{
-				gameObject = UnityEngine.Object.Instantiate(spawnPoint, hitInfo.point, Quaternion.LookRotation(Vector3.left, hitInfo.normal));
+				spawn = Instantiate(spawnPoint, hitInfo.point, Quaternion.LookRotation(Vector3.left, hitInfo.normal));
 			}
 			else
 			{
-				gameObject = UnityEngine.Object.Instantiate(spawnPoint, position, rotationPoint.transform.rotation);
+				spawn = Instantiate(spawnPoint, position, rotationPoint.transform.rotation);
 			}
-			gameObject.GetComponent<CommanderSpawnPointScript>().SetUp(hostileTeamId);
-			enemySpawns.Add(gameObject.transform);
+			spawn.GetComponent<CommanderSpawnPointScript>().SetUp(hostileTeamId);
+			enemySpawns.Add(spawn.transform);
 			yield return Timing.WaitForSeconds(UnityEngine.Random.Range(0f, 0.4f));
 		}
-		UnityEngine.Object.Destroy(rotationPoint);
+		Destroy(rotationPoint);
 		yield return Timing.WaitForSeconds(1f);
 		// The indicator covers the enemy third, sized to the ground width plus 2, and is rotated
 		// the same way as the spawns so its bounds mark where the player may not place.
 		spawnRestrictionIndicator.transform.position = bounds.center + new Vector3(0f, 0f, thresholdZ);
-		spawnRestrictionIndicator.transform.localScale = new Vector3(max2 - min2 + 2f, 5f, thresholdZ + 3f);
+		spawnRestrictionIndicator.transform.localScale = new Vector3(maxX - minX + 2f, 5f, thresholdZ + 3f);
 		spawnRestrictionIndicator.transform.RotateAround(Vector3.zero, Vector3.up, rotationY);
-		Timing.RunCoroutine(SetPlayerSpawns().CancelWith(base.gameObject));
+		Timing.RunCoroutine(SetPlayerSpawns().CancelWith(gameObject));
 	}
 
 	private IEnumerator<float> SetPlayerSpawns()
@@ -289,20 +288,20 @@ public class CommanderMapBuilder : MonoBehaviour
 					// the ground.
 					playerSpawn.gameObject.layer = 0;
 				}
-				Ray ray2 = Camera.main.ScreenPointToRay(Input.mousePosition);
-				if (Physics.Raycast(ray2, out var hitInfo2) && playerSpawns.Contains(hitInfo2.collider.transform))
+				Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+				if (Physics.Raycast(ray, out var hitInfo) && playerSpawns.Contains(hitInfo.collider.transform))
 				{
-					RemovePlayerSpawn(hitInfo2.collider.transform);
+					RemovePlayerSpawn(hitInfo.collider.transform);
 				}
-				foreach (Transform playerSpawn2 in playerSpawns)
+				foreach (Transform playerSpawn in playerSpawns)
 				{
-					playerSpawn2.gameObject.layer = 2;
+					playerSpawn.gameObject.layer = 2;
 				}
 			}
 			yield return float.NegativeInfinity;
 		}
 		spawnHolder.SetActive(false);
-		UnityEngine.Object.Destroy(playerSpawnHolder);
+		Destroy(playerSpawnHolder);
 		Timing.RunCoroutine(SpawnEnemyHeavyWeapons().CancelWith(gameObject));
 	}
 
@@ -339,11 +338,11 @@ public class CommanderMapBuilder : MonoBehaviour
 						while (!Input.GetMouseButtonDown(0) && !Input.GetMouseButtonDown(1))
 						{
 							yield return Timing.WaitForOneFrame;
-							Ray ray2 = Camera.main.ScreenPointToRay(Input.mousePosition);
-							if (Physics.Raycast(ray2, out var hitInfo2))
+							Ray aimRay = Camera.main.ScreenPointToRay(Input.mousePosition);
+							if (Physics.Raycast(aimRay, out var aimHit))
 							{
-								Vector3 vector = new Vector3(hitInfo2.point.x, 0f, hitInfo2.point.z);
-								playerHeavy[playerHeavy.Count - 1].LookAt(vector);
+								Vector3 aimPoint = new Vector3(aimHit.point.x, 0f, aimHit.point.z);
+								playerHeavy[playerHeavy.Count - 1].LookAt(aimPoint);
 								if (Input.GetAxis("Mouse X") + Input.GetAxis("Mouse Y") > 0.05f)
 								{
 									heavyWeaponHolder.GetComponent<AudioSource>().Play();
@@ -363,14 +362,14 @@ public class CommanderMapBuilder : MonoBehaviour
 				{
 					item.gameObject.layer = 0;
 				}
-				Ray ray3 = Camera.main.ScreenPointToRay(Input.mousePosition);
-				if (Physics.Raycast(ray3, out var hitInfo3) && playerHeavy.Contains(hitInfo3.collider.transform))
+				Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+				if (Physics.Raycast(ray, out var hitInfo) && playerHeavy.Contains(hitInfo.collider.transform))
 				{
-					RemovePlayerHeavy(hitInfo3.collider.transform);
+					RemovePlayerHeavy(hitInfo.collider.transform);
 				}
-				foreach (Transform item2 in playerHeavy)
+				foreach (Transform item in playerHeavy)
 				{
-					item2.gameObject.layer = 2;
+					item.gameObject.layer = 2;
 				}
 			}
 			yield return Timing.WaitForOneFrame;
@@ -388,34 +387,34 @@ public class CommanderMapBuilder : MonoBehaviour
 		yield return Timing.WaitForSeconds(0.1f);
 		GameObject rotationPoint = new GameObject("RotationPoint");
 		Bounds bounds = ground.bounds;
-		float max = bounds.max.z;
-		float min = bounds.min.z;
-		float max2 = bounds.max.x;
-		float min2 = bounds.min.x;
-		float thresholdZ = Mathf.Abs(max - min) / 3f;
+		float maxZ = bounds.max.z;
+		float minZ = bounds.min.z;
+		float maxX = bounds.max.x;
+		float minX = bounds.min.x;
+		float thresholdZ = Mathf.Abs(maxZ - minZ) / 3f;
 		for (int i = 0; i < _heavyWeapons; i++) {
-			var randX = new Vector3(UnityEngine.Random.Range(min2 + 4f, max2 - 4f), 1f, UnityEngine.Random.Range(max - thresholdZ - 4f, max));
-			rotationPoint.transform.position = randX;
+			var randomPosition = new Vector3(UnityEngine.Random.Range(minX + 4f, maxX - 4f), 1f, UnityEngine.Random.Range(maxZ - thresholdZ - 4f, maxZ));
+			rotationPoint.transform.position = randomPosition;
 			rotationPoint.transform.RotateAround(Vector3.zero, Vector3.up, rotationY);
 			Vector3 position = rotationPoint.transform.position;
-			GameObject gameObject2;
+			GameObject heavy;
 			if (Physics.Raycast(new Vector3(position.x, position.y + 50f, position.z), Vector3.down, out var hitInfo))
 			{
-				gameObject2 = UnityEngine.Object.Instantiate(heavyWeapons[UnityEngine.Random.Range(0, heavyWeapons.Length)], hitInfo.point, Quaternion.LookRotation(Vector3.left, hitInfo.normal));
+				heavy = Instantiate(heavyWeapons[UnityEngine.Random.Range(0, heavyWeapons.Length)], hitInfo.point, Quaternion.LookRotation(Vector3.left, hitInfo.normal));
 			}
 			else
 			{
-				gameObject2 = UnityEngine.Object.Instantiate(heavyWeapons[UnityEngine.Random.Range(0, heavyWeapons.Length)], position, rotationPoint.transform.rotation);
+				heavy = Instantiate(heavyWeapons[UnityEngine.Random.Range(0, heavyWeapons.Length)], position, rotationPoint.transform.rotation);
 			}
-			gameObject2.transform.LookAt(playerSpawns[UnityEngine.Random.Range(0, playerSpawns.Count)]);
-			gameObject2.GetComponent<AmbushDefenderAppearance>().SetUp(hostileTeamId);
-			enemyHeavy.Add(gameObject2.transform);
+			heavy.transform.LookAt(playerSpawns[UnityEngine.Random.Range(0, playerSpawns.Count)]);
+			heavy.GetComponent<AmbushDefenderAppearance>().SetUp(hostileTeamId);
+			enemyHeavy.Add(heavy.transform);
 			yield return Timing.WaitForSeconds(UnityEngine.Random.Range(0f, 0.8f));
 		}
-		UnityEngine.Object.Destroy(rotationPoint);
+		Destroy(rotationPoint);
 		yield return Timing.WaitForSeconds(1f);
 		heavyWeaponHolder.SetActive(true);
-		Timing.RunCoroutine(SetPlayerHeavy().CancelWith(base.gameObject));
+		Timing.RunCoroutine(SetPlayerHeavy().CancelWith(gameObject));
 	}
 
 	public void SetSelectionIndex(int index)
@@ -450,9 +449,9 @@ public class CommanderMapBuilder : MonoBehaviour
 	{
 		GetComponent<AudioSource>().PlayOneShot(clips[UnityEngine.Random.Range(0, clips.Length)], 0.85f);
 		_spawnAreas--;
-		GameObject gameObject = UnityEngine.Object.Instantiate(spawnPoint, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
-		playerSpawns.Add(gameObject.transform);
-		gameObject.GetComponent<CommanderSpawnPointScript>().SetUp(alliedTeamId);
+		GameObject spawn = Instantiate(spawnPoint, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
+		playerSpawns.Add(spawn.transform);
+		spawn.GetComponent<CommanderSpawnPointScript>().SetUp(alliedTeamId);
 		UpdateSpawnAreaCount();
 	}
 
@@ -461,9 +460,9 @@ public class CommanderMapBuilder : MonoBehaviour
 		GameObject heavyBasedOnIndex = GetHeavyBasedOnIndex();
 		GetComponent<AudioSource>().PlayOneShot(clips[UnityEngine.Random.Range(0, clips.Length)], 0.85f);
 		_heavyWeapons--;
-		GameObject gameObject = UnityEngine.Object.Instantiate(heavyBasedOnIndex, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
-		playerHeavy.Add(gameObject.transform);
-		gameObject.GetComponent<AmbushDefenderAppearance>().SetUp(alliedTeamId);
+		GameObject heavy = Instantiate(heavyBasedOnIndex, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
+		playerHeavy.Add(heavy.transform);
+		heavy.GetComponent<AmbushDefenderAppearance>().SetUp(alliedTeamId);
 		UpdateHeavyCount();
 	}
 
@@ -472,7 +471,7 @@ public class CommanderMapBuilder : MonoBehaviour
 		GetComponent<AudioSource>().PlayOneShot(clipsRemove[UnityEngine.Random.Range(0, clipsRemove.Length)], 0.85f);
 		playerSpawns.Remove(spawn);
 		_spawnAreas++;
-		UnityEngine.Object.Destroy(spawn.gameObject);
+		Destroy(spawn.gameObject);
 		UpdateSpawnAreaCount();
 	}
 
@@ -481,28 +480,28 @@ public class CommanderMapBuilder : MonoBehaviour
 		GetComponent<AudioSource>().PlayOneShot(clipsRemove[UnityEngine.Random.Range(0, clipsRemove.Length)], 0.85f);
 		playerHeavy.Remove(heavy);
 		_heavyWeapons++;
-		UnityEngine.Object.Destroy(heavy.gameObject);
+		Destroy(heavy.gameObject);
 		UpdateHeavyCount();
 	}
 
 	private void UpdateSpawnAreaCount()
 	{
-		GameObject gameObject = HelperFunctions.FindDeepChild(spawnHolder.transform, "SpawnRemainingIndicator").gameObject;
-		gameObject.GetComponent<TextMeshProUGUI>().SetText(_spawnAreas.ToString());
-		gameObject.GetComponent<Animation>().Play();
-		GameObject gameObject2 = HelperFunctions.FindDeepChild(spawnHolder.transform, "SpawnRemainingIndicator2").gameObject;
-		gameObject2.GetComponent<TextMeshProUGUI>().SetText(_spawnAreas.ToString());
-		gameObject2.GetComponent<Animation>().Play();
+		GameObject indicator = HelperFunctions.FindDeepChild(spawnHolder.transform, "SpawnRemainingIndicator").gameObject;
+		indicator.GetComponent<TextMeshProUGUI>().SetText(_spawnAreas.ToString());
+		indicator.GetComponent<Animation>().Play();
+		GameObject indicator2 = HelperFunctions.FindDeepChild(spawnHolder.transform, "SpawnRemainingIndicator2").gameObject;
+		indicator2.GetComponent<TextMeshProUGUI>().SetText(_spawnAreas.ToString());
+		indicator2.GetComponent<Animation>().Play();
 	}
 
 	private void UpdateHeavyCount()
 	{
-		GameObject gameObject = HelperFunctions.FindDeepChild(heavyWeaponHolder.transform, "HeavyRemainingIndicator").gameObject;
-		gameObject.GetComponent<TextMeshProUGUI>().SetText(_heavyWeapons.ToString());
-		gameObject.GetComponent<Animation>().Play();
-		GameObject gameObject2 = HelperFunctions.FindDeepChild(heavyWeaponHolder.transform, "HeavyRemainingIndicator2").gameObject;
-		gameObject2.GetComponent<TextMeshProUGUI>().SetText(_heavyWeapons.ToString());
-		gameObject2.GetComponent<Animation>().Play();
+		GameObject indicator = HelperFunctions.FindDeepChild(heavyWeaponHolder.transform, "HeavyRemainingIndicator").gameObject;
+		indicator.GetComponent<TextMeshProUGUI>().SetText(_heavyWeapons.ToString());
+		indicator.GetComponent<Animation>().Play();
+		GameObject indicator2 = HelperFunctions.FindDeepChild(heavyWeaponHolder.transform, "HeavyRemainingIndicator2").gameObject;
+		indicator2.GetComponent<TextMeshProUGUI>().SetText(_heavyWeapons.ToString());
+		indicator2.GetComponent<Animation>().Play();
 	}
 
 	public void StartMatch()
@@ -540,29 +539,29 @@ public class CommanderMapBuilder : MonoBehaviour
     {
 		// Seven points per marker, jittered by up to 2 units and snapped to the NavMesh within 3
 		// units, then raised by 1.25.
-		int num = 7;
-		GameObject gameObject = new GameObject("PlayerSpawnArea");
-		gameObject.tag = tagString;
+		int pointsPerMarker = 7;
+		GameObject spawnArea = new GameObject("PlayerSpawnArea");
+		spawnArea.tag = tagString;
 		foreach (Transform item in holder)
         {
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < pointsPerMarker; i++)
 			{
-				GameObject gameObject2 = new GameObject("SpawnPoint");
-				gameObject2.transform.parent = gameObject.transform;
-				if (NavMesh.SamplePosition(item.transform.position + new Vector3(UnityEngine.Random.Range(-2f, 2f), 0f, UnityEngine.Random.Range(-2f, 2f)), out var hit, 3f, -1))
+				GameObject point = new GameObject("SpawnPoint");
+				point.transform.parent = spawnArea.transform;
+				if (NavMesh.SamplePosition(item.transform.position + new Vector3(UnityEngine.Random.Range(-2f, 2f), 0f, UnityEngine.Random.Range(-2f, 2f)), out var hit, 3f, NavMesh.AllAreas))
 				{
-					gameObject2.transform.position = hit.position + Vector3.up * 1.25f;
+					point.transform.position = hit.position + Vector3.up * 1.25f;
 				}
 				else
 				{
 					// If no NavMesh is nearby, the point falls back to the marker's own position.
-					gameObject2.transform.position = item.transform.position;
+					point.transform.position = item.transform.position;
 				}
 			}
 		}
-		foreach (Transform item2 in holder)
+		foreach (Transform item in holder)
 		{
-			UnityEngine.Object.Destroy(item2.gameObject);
+			Destroy(item.gameObject);
 		}
 	}
 }
