@@ -10,32 +10,32 @@ public class CloudGenerator : MonoBehaviour
 
     private void Awake()
     {
-        // Four times in five the upper bound is 6, so num is 0-5 and rain never starts; otherwise
-        // num is 0-14, and 8-14 gives rain levels 1-7.
-        int num = Random.Range(0, Random.Range(0, 5) > 1 ? 6 : 15);
-        for (int i = 0; i < 4 * num; i++)
+        // Four times in five the upper bound is 6, so cloudiness is 0-5 and rain never starts;
+        // otherwise it is 0-14, and 8-14 gives rain levels 1-7.
+        int cloudiness = Random.Range(0, Random.Range(0, 5) > 1 ? 6 : 15);
+        for (int i = 0; i < 4 * cloudiness; i++)
         {
-            Transform transform = Object.Instantiate(clouds[Random.Range(0, clouds.Length)], base.transform).transform;
-            transform.localPosition = 0.5f * new Vector3(Random.Range(0f - area.x, area.x), Random.Range(0f - area.y, area.y), Random.Range(0f - area.z, area.z));
-            transform.eulerAngles = new Vector3(0f, Random.Range(0f, 360f), 0f);
-            transform.localScale *= Random.Range(0.5f, 2.6f);
+            Transform cloud = Instantiate(clouds[Random.Range(0, clouds.Length)], transform).transform;
+            cloud.localPosition = 0.5f * new Vector3(Random.Range(-area.x, area.x), Random.Range(-area.y, area.y), Random.Range(-area.z, area.z));
+            cloud.eulerAngles = new Vector3(0f, Random.Range(0f, 360f), 0f);
+            cloud.localScale *= Random.Range(0.5f, 2.6f);
         }
-        int num2 = num - 7;
-        PlayerPrefs.SetInt("Rain", (num2 > 0) ? num2 : 0);
-        if (num2 > 0)
+        int rainLevel = cloudiness - 7;
+        PlayerPrefs.SetInt("Rain", (rainLevel > 0) ? rainLevel : 0);
+        if (rainLevel > 0)
         {
             // Rain effects are expected as the first children, so they must precede the spawned
             // clouds in the hierarchy; level 3 activates child 2.
-            base.transform.GetChild(num2 - 1).gameObject.SetActive(value: true);
-            GetComponent<AudioSource>().clip = rainSounds[num2 - 1];
+            transform.GetChild(rainLevel - 1).gameObject.SetActive(true);
+            GetComponent<AudioSource>().clip = rainSounds[rainLevel - 1];
             GetComponent<AudioSource>().Play();
-            Timing.RunCoroutine(PlayThunderSounds(7 - num2).CancelWith(base.gameObject));
+            Timing.RunCoroutine(PlayThunderSounds(7 - rainLevel).CancelWith(gameObject));
         }
     }
 
     private void OnDrawGizmos()
     {
-        Gizmos.DrawWireCube(base.transform.position, area);
+        Gizmos.DrawWireCube(transform.position, area);
     }
 
     private System.Collections.Generic.IEnumerator<float> PlayThunderSounds(int freq)

@@ -17,25 +17,23 @@ public class CommanderObjectSetUp : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		float num;
 		if (!randomRotation)
 		{
-			Vector3 eulerAngles = base.transform.eulerAngles;
-			eulerAngles = new Vector3(eulerAngles.x, UnityEngine.Random.Range(0, 360), eulerAngles.z);
-			base.transform.eulerAngles = eulerAngles;
+			Vector3 eulerAngles = transform.eulerAngles;
+			transform.eulerAngles = new Vector3(eulerAngles.x, Random.Range(0, 360), eulerAngles.z);
 		}
 		else
 		{
-			base.transform.rotation = UnityEngine.Random.rotation;
+			transform.rotation = Random.rotation;
 		}
-		num = UnityEngine.Random.Range(minScale, maxScale);
+		float scale = Random.Range(minScale, maxScale);
 		if (!onlyZAxis)
 		{
-			base.transform.localScale = new Vector3(num, num, num);
+			transform.localScale = new Vector3(scale, scale, scale);
 		}
 		else
 		{
-			base.transform.localScale = new Vector3(base.transform.localScale.x, base.transform.localScale.y, num);
+			transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y, scale);
 		}
 	}
 }

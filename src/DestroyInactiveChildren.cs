@@ -7,11 +7,11 @@ public class DestroyInactiveChildren : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		foreach (Transform item in base.transform)
+		foreach (Transform item in transform)
 		{
 			if (!item.gameObject.activeInHierarchy)
 			{
-				Object.Destroy(item.gameObject);
+				Destroy(item.gameObject);
 			}
 		}
 	}

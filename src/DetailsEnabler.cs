@@ -11,11 +11,11 @@ public class DetailsEnabler : MonoBehaviour
     {
         if (PlayerPrefs.GetInt(detailString, 1) == 0)
         {
-            Object.Destroy(base.gameObject);
+            Destroy(gameObject);
         }
         else
         {
-            Object.Destroy(this);
+            Destroy(this);
         }
     }
 }

@@ -27,20 +27,18 @@ public class DynamicDeapthOfField : MonoBehaviour
             // On a hit, the focus target becomes the hit distance. On a miss, it grows by 26.5%
             // per frame, from at least 1, until it reaches 100; for example, 80 becomes 101.2 and
             // then stays there.
-            if (Physics.Raycast(base.transform.position, base.transform.forward, out hitInfo, maxDistance, layerMask))
+            if (Physics.Raycast(transform.position, transform.forward, out hitInfo, maxDistance, layerMask))
             {
-                hitDistance = Vector3.Distance(base.transform.position, hitInfo.point);
+                hitDistance = Vector3.Distance(transform.position, hitInfo.point);
             }
             else if (hitDistance < maxDistance)
             {
                 hitDistance = Mathf.Max(hitDistance, 1f) * 1.265f;
             }
 
-            float value = _depthOfField.focusDistance.value;
-            float num = 100f;
             // With a factor of 100 * deltaTime, the focus snaps to the target at any frame time of
             // 0.01 seconds or more.
-            _depthOfField.focusDistance.value = Mathf.Lerp(value, hitDistance, num * Time.deltaTime);
+            _depthOfField.focusDistance.value = Mathf.Lerp(_depthOfField.focusDistance.value, hitDistance, 100f * Time.deltaTime);
             yield return 0f;
         }
     }

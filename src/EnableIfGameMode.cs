@@ -14,7 +14,7 @@ public class EnableIfGameMode : MonoBehaviour
 		// destroyed only in ambush mode. With no flags set, the object is always kept.
 		if ((zombie && !GameManagerScript.IsZombieMode) || (ambush && !GameManagerScript.IsAmbush) || (normal && GameManagerScript.IsAmbush))
 		{
-			Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 }
