@@ -88,32 +88,32 @@ public class AmbushDefenderAppearance : MonoBehaviour
             }
         }
 
-        Mesh[] tmp;
+        Mesh[] meshes;
         // Team 0 uses meshesGER, any other id meshesUS.
         if(teamID == 0)
         {
-            tmp = meshesGER;
+            meshes = meshesGER;
         } else
         {
-            tmp = meshesUS;
+            meshes = meshesUS;
         }
-        foreach(GameObject gameObject in characters)
+        foreach(GameObject character in characters)
         {
             int i = 0;
-            foreach(Transform t in gameObject.transform)
+            foreach(Transform t in character.transform)
             {
                 SkinnedMeshRenderer sk = t.GetComponent<SkinnedMeshRenderer>();
                 if(sk)
                 {
-                    // Meshes follow child order; tmp needs one per skinned child.
-                    sk.sharedMesh = tmp[i++];
+                    // Meshes follow child order; meshes needs one per skinned child.
+                    sk.sharedMesh = meshes[i++];
                 }
             }
             if(!randomMesh)
             {
                 // Detached crew report deaths to this gun through artillery.
-                gameObject.transform.parent = null;
-                gameObject.GetComponent<AmbushSoldierHealthScript>().artillery = this.gameObject;
+                character.transform.parent = null;
+                character.GetComponent<AmbushSoldierHealthScript>().artillery = this.gameObject;
             }
         }
     }

@@ -262,7 +262,7 @@ public class GUIManager : MonoBehaviour
         // Only checked when Map was not pressed on the same frame, because that branch returns.
         if (Input.GetButtonDown("Cancel"))
         {
-            SwapPauseSate();
+            SwapPauseState();
         }
 
     }
@@ -298,7 +298,7 @@ public class GUIManager : MonoBehaviour
         Application.Quit();
     }
 
-    void SwapPauseSate()
+    void SwapPauseState()
     {
         PlayKeyStroke();
         PlaySound(GameManagerScript.GetSoundDistributor().GetWosh());
@@ -341,7 +341,7 @@ public class GUIManager : MonoBehaviour
 
     void ResumeGame()
     {
-        SwapPauseSate();
+        SwapPauseState();
     }
 
 

@@ -73,9 +73,6 @@ public class GermanMG42_Control : MonoBehaviour {
 		//add bullets to pool
 		this.poolManager.AddPoolObject (this.bulletObject, 450);
 
-		//audio
-		this.myAudio = GetComponent<AudioSource> ();
-
 		//keep track of the enemy team ID to locate
 		this.enemyTeamIDs = new int[] { hostileTeamID };
 

@@ -321,7 +321,7 @@ public class Kar98 : MonoBehaviour
             yield break;
 
         yield return Timing.WaitForSeconds(waitTime);
-        GameObject shellInstance = Instantiate(shell, shellPos.transform.position, shellPos.transform.rotation) as GameObject;
+        GameObject shellInstance = Instantiate(shell, shellPos.transform.position, shellPos.transform.rotation);
         yield return Timing.WaitForOneFrame;
         shellInstance.GetComponent<Rigidbody>().AddRelativeForce(30, 80, 0);
         shellInstance.GetComponent<Rigidbody>().AddRelativeTorque(500, 20, 800);

@@ -17,7 +17,7 @@ public class MiniMapDestroyReplacer : MonoBehaviour
         var deathmarker = poolManager.GetInstantiatedPoolObject(replacement, transform.position, transform.rotation);
         if (deathmarker)
         {
-            deathmarker.GetComponent<PoolingInstance>().GetComponent<PoolingInstance>().StartWaitAndDisable(1f, true, 1.02f);
+            deathmarker.GetComponent<PoolingInstance>().StartWaitAndDisable(1f, true, 1.02f);
         }
         Destroy(gameObject);
     }

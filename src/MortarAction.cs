@@ -173,7 +173,7 @@ public class MortarAction : MonoBehaviour {
 		this.mortarBarrelEnd.rotation = slopRotation;
 
 		//spawn
-		Rigidbody mortarBulletObject = (Rigidbody)Instantiate (this.mortarPrefab, this.mortarBarrelEnd.position, slopRotation);
+		Rigidbody mortarBulletObject = Instantiate (this.mortarPrefab, this.mortarBarrelEnd.position, slopRotation);
 
 		//add forces
 		mortarBulletObject.AddForce (this.mortarBarrelEnd.forward * Random.Range (velocity *0.75f, velocity * 1.15f));

@@ -24,7 +24,7 @@ public class PerformanceTesterScript : MonoBehaviour
 
     void Start()
     {
-        backUp = new float[2]
+        backUp = new float[]
         {
             PlayerPrefs.GetInt("AI_COUNT_PER_TEAM", 18),
             PlayerPrefs.GetFloat("AI_CYCLE_TIME", 0.4f),
@@ -74,7 +74,7 @@ public class PerformanceTesterScript : MonoBehaviour
 
     void ApplyCurrentSettings()
     {
-        backUp = new float[2]
+        backUp = new float[]
         {
             sliderAiCount.value / 2.0f,
             sliderAiCycle.value

@@ -18,8 +18,8 @@ public class PlayerManagerScript : MonoBehaviour
         _playercontroller.Deadplayer = deadBodies[alliedTeamID];
         TargetScript ts = GetComponentInChildren<TargetScript>();
         ts.myTeamID = alliedTeamID;
-        ts.alliedTeamsIDs = new int[1] { alliedTeamID };
-        ts.enemyTeamsIDs = new int[1] { enemyTeamID };
+        ts.alliedTeamsIDs = new int[] { alliedTeamID };
+        ts.enemyTeamsIDs = new int[] { enemyTeamID };
     }
 
     private void ChangeMaterials()

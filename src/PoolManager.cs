@@ -26,10 +26,10 @@ public class PoolManager : MonoBehaviour
 
         for (int i = 0; i < maxSize; i++)
         {
-            var gameObje = Instantiate(instance, new Vector3(0f, -50f, 0f), Quaternion.identity);
-            gameObje.AddComponent<PoolingInstance>();
-            gameObje.GetComponent<PoolingInstance>().stack = POOL[instance];
-            gameObje.SetActive(false);
+            var gameobj = Instantiate(instance, new Vector3(0f, -50f, 0f), Quaternion.identity);
+            gameobj.AddComponent<PoolingInstance>();
+            gameobj.GetComponent<PoolingInstance>().stack = POOL[instance];
+            gameobj.SetActive(false);
         }
     }
 

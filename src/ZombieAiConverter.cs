@@ -25,12 +25,12 @@ public class ZombieAiConverter : MonoBehaviour
         targetScript.alliedTeamsIDs = new[] {allied};
         targetScript.enemyTeamsIDs = new [] {hostile};
         
-        var ai = gameObject.AddComponent<CapsuleCollider>();
-        ai.isTrigger = true;
+        var damageTrigger = gameObject.AddComponent<CapsuleCollider>();
+        damageTrigger.isTrigger = true;
         // The trigger is 1.82 high with its centre at 0.9, so it spans the feet to the head.
-        ai.height = 1.82f;
-        ai.radius = 0.29f;
-        ai.center = new Vector3(0, 0.9f, 0);
+        damageTrigger.height = 1.82f;
+        damageTrigger.radius = 0.29f;
+        damageTrigger.center = new Vector3(0, 0.9f, 0);
     }
     
     private void OnTriggerEnter(Collider other)

@@ -14,7 +14,7 @@ public class ZombieScript : MonoBehaviour
 
   private NavMeshAgent agent;
   private Animator anim;
-  private float treshold;
+  private float threshold;
   public static GameObject[] players;
   private GameObject target;
   private float health;
@@ -105,23 +105,23 @@ public class ZombieScript : MonoBehaviour
 
       // Weight is 1 over squared distance: players 2 and 4 units away weigh 0.25 and 0.0625, so
       // the nearer one is picked 80% of the time.
-      float magCollectionA = 0f;
-      Dictionary<GameObject, float> magCollectionB = new Dictionary<GameObject, float>();
+      float weightSum = 0f;
+      Dictionary<GameObject, float> weights = new Dictionary<GameObject, float>();
 
       foreach (GameObject g in players)
       {
-        float dif = (g.transform.position - this.transform.position).sqrMagnitude;
-        float temp = 1f/dif;
-        magCollectionA += temp;
-        magCollectionB[g] = temp;
+        float sqDist = (g.transform.position - this.transform.position).sqrMagnitude;
+        float weight = 1f/sqDist;
+        weightSum += weight;
+        weights[g] = weight;
       }
 
-      float randomDir = Random.Range(0f, magCollectionA);
-      float curMag = 0f;
+      float randomWeight = Random.Range(0f, weightSum);
+      float stepper = 0f;
       foreach(GameObject g in players)
       {
-        curMag += magCollectionB[g];
-        if(randomDir <= curMag)
+        stepper += weights[g];
+        if(randomWeight <= stepper)
         {
           target = g;
           break;
@@ -133,7 +133,7 @@ public class ZombieScript : MonoBehaviour
 
     // Re-path once the squared distance left drops below a third of the starting one; from 30
     // units away that is about 17.3 units.
-    treshold = (agent.destination - transform.position).sqrMagnitude / 3;
+    threshold = (agent.destination - transform.position).sqrMagnitude / 3;
   }
 
   private IEnumerator<float> SpawnTimer()
@@ -176,7 +176,7 @@ public class ZombieScript : MonoBehaviour
 
           // Re-path near the threshold, when the target is much nearer than the destination, or
           // when slowed below 1 unit per second.
-          if (treshold > distanceToDestination || distanceToDestination / 2 > distanceToTarget || agent.velocity.sqrMagnitude < 1)
+          if (threshold > distanceToDestination || distanceToDestination / 2 > distanceToTarget || agent.velocity.sqrMagnitude < 1)
           {
             SetZombieDestination();
           }
