@@ -92,19 +92,19 @@ public class GameStateManager : MonoBehaviour
             _soldiers = new Dictionary<int, GameObject[]>
             {
                 {
-                    (0), LoadSoldiers(0)
+                    0, LoadSoldiers(0)
                 },
                 {
-                    (1), LoadSoldiers(1)
+                    1, LoadSoldiers(1)
                 },
                 {
-                    (2), LoadSoldiers(2)
+                    2, LoadSoldiers(2)
                 },
                 {
-                    (3), LoadSoldiers(3)
+                    3, LoadSoldiers(3)
                 },
                 {
-                    (4), LoadSoldiers(4)
+                    4, LoadSoldiers(4)
                 }
             };
             // Forces the weapon loadout for zombie mode; this overwrites the player's saved
@@ -234,15 +234,15 @@ public class GameStateManager : MonoBehaviour
     {
         switch (teamId)
         {
-            case (0):
+            case 0:
                 return Resources.LoadAll<GameObject>("Teams/Germany");
-            case (1):
+            case 1:
                 return Resources.LoadAll<GameObject>("Teams/USA");
-            case (2):
+            case 2:
                 return Resources.LoadAll<GameObject>("Teams/Soviet");
-            case (3):
+            case 3:
                 return Resources.LoadAll<GameObject>("Teams/Resistance");
-            case (4):
+            case 4:
                 return Resources.LoadAll<GameObject>("Teams/Japan");
         }
 
@@ -406,14 +406,14 @@ public class GameStateManager : MonoBehaviour
         var minSqDist = float.MaxValue;
 
         var sum = .0f;
-        var dictionary = new Dictionary<GameObject, float>();
+        var weights = new Dictionary<GameObject, float>();
         foreach (var spawn in spawns)
         {
             var sqDist = Vector3.SqrMagnitude(_lastCamPos - spawn.transform.position);
             // A camera exactly on a spawn area gives distance 0 and an infinite weight.
             var weighted = 1f / sqDist;
             sum += weighted;
-            dictionary[spawn] = weighted;
+            weights[spawn] = weighted;
             if (sqDist < minSqDist)
             {
                 closest = spawn;
@@ -423,19 +423,19 @@ public class GameStateManager : MonoBehaviour
 
         // The closest area is left out of the enemy draw so enemies never spawn right next to the
         // camera.
-        sum -= dictionary[closest];
+        sum -= weights[closest];
 
         // determine spawn position
         var rand = Random.Range(.0f, sum);
         // find corresponding spawn
-        var tmp = .0f;
+        var stepper = .0f;
 
 
         if (isPlayerTeam)
                 {
                     // own team - spawn at closest spawn
-                    var transform = closest.transform;
-                    return transform.GetChild(Random.Range(0, transform.childCount));
+                    var area = closest.transform;
+                    return area.GetChild(Random.Range(0, area.childCount));
                 }
 
                 // Example: weights 0.5 and 0.25 without the closest area give sum 0.75; a draw of
@@ -445,14 +445,12 @@ public class GameStateManager : MonoBehaviour
                     if (spawn == closest)
                         continue;
 
-                    tmp += dictionary[spawn];
+                    stepper += weights[spawn];
 
-                    if (rand <= tmp)
+                    if (rand <= stepper)
                     {
-                        var t = spawn.transform;
-                        var ret = t.GetChild(Random.Range(0, t.childCount));
-
-                        return ret;
+                        var area = spawn.transform;
+                        return area.GetChild(Random.Range(0, area.childCount));
                     }
                 }
 

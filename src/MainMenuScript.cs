@@ -92,13 +92,13 @@ public class MainMenuScript : MonoBehaviour
 
 		// Enables the first AMBUSH_MAP_INDEX entries of ambushMap and disables the rest. With the
 		// default of 1, only the first map is shown.
-		int i2 = 0;
+		int mapNumber = 0;
 		int ambushMapIndex = PlayerPrefs.GetInt ("AMBUSH_MAP_INDEX", 1);
 		foreach(GameObject g in ambushMap)
         {
 			// The pre-increment makes the comparison 1-based. With an index of 3, entries 0, 1 and
 			// 2 are active.
-			g.SetActive(++i2 <= ambushMapIndex);
+			g.SetActive(++mapNumber <= ambushMapIndex);
         }
 	}
 
@@ -114,7 +114,7 @@ public class MainMenuScript : MonoBehaviour
 		currentActiveGUI = mainMenuBasic;
 
 		CheckAchievements ();
-		UploadToLeaerboard ();
+		UploadToLeaderboard ();
 	}
 
 	void Update()
@@ -131,7 +131,7 @@ public class MainMenuScript : MonoBehaviour
         }
 	}
 
-	private void UploadToLeaerboard()
+	private void UploadToLeaderboard()
     {
 		if (!SteamManager.Initialized)
 			return;
@@ -229,10 +229,10 @@ public class MainMenuScript : MonoBehaviour
 
         // Rerolls until the enemy differs from the player team. Random.Range with ints excludes
         // the max, so the enemy is 0 to 4.
-        int diff = i;
-		while (diff == i)
-			diff = UnityEngine.Random.Range(0, 5);
-        PlayerPrefs.SetInt("ENEMY_ID", diff);
+        int enemyId = i;
+		while (enemyId == i)
+			enemyId = UnityEngine.Random.Range(0, 5);
+        PlayerPrefs.SetInt("ENEMY_ID", enemyId);
 	}
 
 	public void ScaleUpSoldier(Transform t)
@@ -248,7 +248,7 @@ public class MainMenuScript : MonoBehaviour
 	void SetPlayerSettings()
     {
 		//Screen Settings
-		int graphicsIndex;
+		int settingIndex;
 		Resolution currentResolution = Screen.currentResolution;
 		// Defaults to the last listed resolution. The index is clamped so a stored value from a
 		// larger resolution list stays in range.
@@ -263,10 +263,10 @@ public class MainMenuScript : MonoBehaviour
 		QualitySettings.vSyncCount = PlayerPrefs.GetInt("VSYNC", 1);
 
 		// Quality levels outside 0 to 5 still get applied but leave the label text unchanged.
-		graphicsIndex = PlayerPrefs.GetInt("QUALITY", 5);
-		QualitySettings.SetQualityLevel(graphicsIndex, true);
+		settingIndex = PlayerPrefs.GetInt("QUALITY", 5);
+		QualitySettings.SetQualityLevel(settingIndex, true);
 
-		switch(graphicsIndex)
+		switch(settingIndex)
         {
 			case 0: quality.SetText("Ugly");
 				break;
@@ -282,9 +282,9 @@ public class MainMenuScript : MonoBehaviour
 				break;
 		}
 
-		graphicsIndex = PlayerPrefs.GetInt("LANGUAGE", 0);
+		settingIndex = PlayerPrefs.GetInt("LANGUAGE", 0);
 
-		switch (graphicsIndex)
+		switch (settingIndex)
 		{
 			case 0:
 				language.SetText("English");
@@ -306,8 +306,8 @@ public class MainMenuScript : MonoBehaviour
 				break;
 		}
 
-		graphicsIndex = PlayerPrefs.GetInt("VSYNC", 1);
-		switch(graphicsIndex)
+		settingIndex = PlayerPrefs.GetInt("VSYNC", 1);
+		switch(settingIndex)
         {
 			case 0: vsync.SetText("Off");
 				break;
@@ -315,8 +315,8 @@ public class MainMenuScript : MonoBehaviour
 				break;
 		}
 
-		graphicsIndex = PlayerPrefs.GetInt("EFFECTS", 1);
-		switch (graphicsIndex)
+		settingIndex = PlayerPrefs.GetInt("EFFECTS", 1);
+		switch (settingIndex)
 		{
 			case 0:
 				camEffects.SetText("Off");
@@ -326,8 +326,8 @@ public class MainMenuScript : MonoBehaviour
 				break;
 		}
 
-		graphicsIndex = PlayerPrefs.GetInt("FULL_SCREEN", 1);
-		switch (graphicsIndex)
+		settingIndex = PlayerPrefs.GetInt("FULL_SCREEN", 1);
+		switch (settingIndex)
 		{
 			case 0:
 				fullScreenIndicator.SetText("Off");
@@ -337,8 +337,8 @@ public class MainMenuScript : MonoBehaviour
 				break;
 		}
 
-		graphicsIndex = PlayerPrefs.GetInt("COMIC", 1);
-		switch (graphicsIndex)
+		settingIndex = PlayerPrefs.GetInt("COMIC", 1);
+		switch (settingIndex)
 		{
 			case 0:
 				comicIndicator.SetText("Off");
@@ -348,8 +348,8 @@ public class MainMenuScript : MonoBehaviour
 				break;
 		}
 
-		graphicsIndex = PlayerPrefs.GetInt("TERRAIN_DETAILS", 1);
-		switch (graphicsIndex)
+		settingIndex = PlayerPrefs.GetInt("TERRAIN_DETAILS", 1);
+		switch (settingIndex)
 		{
 			case 0:
 				terrainDetailsIndicator.SetText("Off");
@@ -359,8 +359,8 @@ public class MainMenuScript : MonoBehaviour
 				break;
 		}
 
-		graphicsIndex = PlayerPrefs.GetInt("CLOUDS", 1);
-		switch (graphicsIndex)
+		settingIndex = PlayerPrefs.GetInt("CLOUDS", 1);
+		switch (settingIndex)
 		{
 			case 0:
 				cloudsIndicator.SetText("Off");
@@ -370,8 +370,8 @@ public class MainMenuScript : MonoBehaviour
 				break;
 		}
 
-		graphicsIndex = PlayerPrefs.GetInt("BIRDS", 1);
-		switch (graphicsIndex)
+		settingIndex = PlayerPrefs.GetInt("BIRDS", 1);
+		switch (settingIndex)
 		{
 			case 0:
 				birdsIndicator.SetText("Off");
@@ -400,7 +400,7 @@ public class MainMenuScript : MonoBehaviour
 		//Music Volume Settings
 		int standardMusicVolume = 70;
         // Default music volume is 0.7, which shows as 70%.
-        float musicVolume = PlayerPrefs.GetFloat("MUSIC_VOLUME", (float) standardMusicVolume / 100f);
+        float musicVolume = PlayerPrefs.GetFloat("MUSIC_VOLUME", standardMusicVolume / 100f);
 		MusicPlayer.changeMusicVolume(musicVolume);
 		musicVolumeIndicator.SetText ((musicVolume * 100) + "%");
 		musicVolumeSlider.value = musicVolume * 100;
@@ -716,7 +716,6 @@ public class MainMenuScript : MonoBehaviour
         PlayerPrefs.SetInt("MOUSE_SENSITIVITY", count);
         mouseSensitivity.SetText(count.ToString());
         mouseSensitivityIndicator.SetText(count.ToString());
-		mouseSensitivity.SetText(count.ToString());
         PlayAudioClick();
     }
 

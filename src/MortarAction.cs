@@ -28,7 +28,7 @@ public class MortarAction : MonoBehaviour {
 	int health;
 
 	public float shellVelocity = 1000;
-	float azmuthSlop = 10f;
+	float azimuthSlop = 10f;
 	public float velocitySlop = 1f;
 
 	void Start(){
@@ -160,14 +160,14 @@ public class MortarAction : MonoBehaviour {
 		float velocity = this.shellVelocity + Random.Range (-this.velocitySlop, this.velocitySlop);
 
 		//aim off target
-		float azmuthSlop1 = Random.Range (-this.azmuthSlop, this.azmuthSlop);
-		float azmuthSlop2 = Random.Range (-this.azmuthSlop, this.azmuthSlop);
+		float pitchSlop = Random.Range (-this.azimuthSlop, this.azimuthSlop);
+		float yawSlop = Random.Range (-this.azimuthSlop, this.azimuthSlop);
 
 		//current barrel angles
 		Vector3 gunEulerAngles = this.mortarBarrelEnd.rotation.eulerAngles;
 
 		//compute
-		Quaternion slopRotation = Quaternion.Euler (gunEulerAngles.x + azmuthSlop1, gunEulerAngles.y + azmuthSlop2, 0);
+		Quaternion slopRotation = Quaternion.Euler (gunEulerAngles.x + pitchSlop, gunEulerAngles.y + yawSlop, 0);
 
 		//set
 		this.mortarBarrelEnd.rotation = slopRotation;

@@ -38,8 +38,8 @@ public class SkirmishMapBuilder : MonoBehaviour
             objects[i] = new List<GameObject>();
             // Random.Range with ints excludes the max, so at most maxObjects[i] - 1 copies are
             // made per group.
-            int h = Random.Range(minObjects[i], maxObjects[i]);
-            for (int j = 0; j < h; j++)
+            int count = Random.Range(minObjects[i], maxObjects[i]);
+            for (int j = 0; j < count; j++)
             {
                 GameObject g = p.GetChild(Random.Range(0, p.childCount)).gameObject;
                 // Offsets span the full area on each axis but are halved below, so copies land
@@ -48,9 +48,9 @@ public class SkirmishMapBuilder : MonoBehaviour
                 g = Instantiate(g, transform.position + loc * 0.5f, g.transform.rotation);
                 g.transform.parent = parentObj.transform;
                 Rigidbody body = g.GetComponent<Rigidbody>();
-                // Only the very first copy of the first group, where i and j are both zero, keeps
-                // mass 1; every other copy gets mass 0.
-                body.mass = (100 * i * j) != 0 ? 0f : 1f;
+                // The product is 0 for the first copy of each group and for all of group 0, which
+                // keep mass 1; every other copy gets mass 0.
+                body.mass = i * j != 0 ? 0f : 1f;
                 objects[i].Add(g);
             }
         }
@@ -127,14 +127,14 @@ public class SkirmishMapBuilder : MonoBehaviour
         int spawnAreas = Random.Range(2, 4);
         int spawnCount = 10;
         Vector3 intermap = area / spawnAreas;
-        for (int i1 = 0; i1 < spawnAreas; i1++)
+        for (int row = 0; row < spawnAreas; row++)
         {
-            for (int i2 = 0; i2 < spawnAreas; i2++)
+            for (int column = 0; column < spawnAreas; column++)
             {
                 GameObject newSpawnArea = new GameObject("Spawn Area");
                 // Example: with area.x 90 and 3 areas, intermap.x is 30, so columns are offset by
                 // 30, 0 and -30.
-                Vector3 shift = new Vector3(intermap.x, 0f, intermap.z) - new Vector3(i2 * intermap.x, 0f, i1 * intermap.z);
+                Vector3 shift = new Vector3(intermap.x, 0f, intermap.z) - new Vector3(column * intermap.x, 0f, row * intermap.z);
                 shift += new Vector3(Random.Range(-intermap.x, intermap.x), 0f, Random.Range(-intermap.z, intermap.z)) / 2 / spawnAreas;
                 RaycastHit _hit;
                 if (Physics.Raycast(transform.position + shift, Vector3.down, out _hit))
