@@ -28,7 +28,7 @@ public class MortarAction : MonoBehaviour {
 	int health;
 
 	public float shellVelocity = 1000;
-	float azimuthSlop = 10f;
+	float angleSlop = 10f;
 	public float velocitySlop = 1f;
 
 	void Start(){
@@ -160,8 +160,8 @@ public class MortarAction : MonoBehaviour {
 		float velocity = this.shellVelocity + Random.Range (-this.velocitySlop, this.velocitySlop);
 
 		//aim off target
-		float pitchSlop = Random.Range (-this.azimuthSlop, this.azimuthSlop);
-		float yawSlop = Random.Range (-this.azimuthSlop, this.azimuthSlop);
+		float pitchSlop = Random.Range (-this.angleSlop, this.angleSlop);
+		float yawSlop = Random.Range (-this.angleSlop, this.angleSlop);
 
 		//current barrel angles
 		Vector3 gunEulerAngles = this.mortarBarrelEnd.rotation.eulerAngles;
